@@ -1,0 +1,4 @@
+namespace DeliveryMaster.Controls
+{
+    public delegate void CallDeliveryAddedDelegate(object sender, CallDeliveryEventArgs e);
+}

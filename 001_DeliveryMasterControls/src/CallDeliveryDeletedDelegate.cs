@@ -1,0 +1,4 @@
+namespace DeliveryMaster.Controls
+{
+    public delegate void CallDeliveryDeletedDelegate(object sender, CallDeliveryEventArgs e);
+}

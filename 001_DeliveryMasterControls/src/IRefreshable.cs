@@ -1,0 +1,7 @@
+namespace DeliveryMaster.Controls
+{
+    public interface IRefreshable
+    {
+        void Refresh();
+    }
+}

@@ -1,0 +1,8 @@
+namespace DeliveryMaster.Controls
+{
+    public interface ISpecialOrderLoader
+    {
+        void LoadSpecialOrder(int orderID);
+        event OnSpecialOrderLoaded SpecialOrderLoaded;
+    }
+}

@@ -1,0 +1,9 @@
+namespace DeliveryMaster.Controls
+{
+    public interface IUpDownDeleteController
+    {
+        void RaiseMoveUp();
+        void RaiseMoveDown();
+        void RaiseDelete();
+    }
+}

@@ -1,0 +1,4 @@
+namespace DeliveryMaster.Controls
+{
+        public delegate void ItemHeightChangedEventHandler(object sender, ItemSizeChangedEventArgs e);
+}

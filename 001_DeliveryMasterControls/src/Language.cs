@@ -1,0 +1,9 @@
+namespace DeliveryMaster.Controls
+{
+    public enum Language
+    {
+        English,
+        Russian,
+        Hebrew
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+using System.Collections.Generic;
+
+namespace DeliveryMaster.Controls
+{
+    public class ListOfType : List<Type>
+    {
+    }
+}

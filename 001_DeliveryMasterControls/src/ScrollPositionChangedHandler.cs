@@ -1,0 +1,4 @@
+namespace DeliveryMaster.Controls
+{
+        public delegate void ScrollPositionChangedHandler(object sender, ScrollPositionChangedEventArgs e);
+}

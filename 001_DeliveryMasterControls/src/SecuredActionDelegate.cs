@@ -1,0 +1,4 @@
+namespace DeliveryMaster.Controls
+{
+    public delegate void SecuredActionDelegate(object sender, SecuredActionEventArgs e);
+}

@@ -1,0 +1,10 @@
+using System;
+
+namespace DeliveryMaster.Controls
+{
+    public class SecuredActionEventArgs : EventArgs
+    {
+        public bool ActionPassed { get; set; }
+        public string CheckPassword { get; set; }
+    }
+}

@@ -1,0 +1,4 @@
+namespace DeliveryMaster.Controls
+{
+    public delegate void OnSpecialOrderLoaded(object sender, SpecialOrderLoadEventArgs ea);
+}

@@ -1,0 +1,10 @@
+namespace DeliveryMaster.Controls
+{
+    public enum ToolBarImageClickActions
+    {
+        Add,
+        Remove,
+        Move,
+        Copy
+    }
+}

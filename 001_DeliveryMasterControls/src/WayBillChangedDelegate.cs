@@ -1,0 +1,4 @@
+namespace DeliveryMaster.Controls
+{
+    public delegate void WayBillChangedDelegate(object sender, WayBillChangedEventArgs e);
+}

@@ -1,0 +1,7 @@
+namespace DeliveryMaster.DataModel
+{
+    public abstract class CommonFilterConditionsBase
+    {
+        public bool OnScroll { get; set; }
+    }
+}

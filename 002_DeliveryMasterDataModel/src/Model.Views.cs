@@ -1,0 +1,6 @@
+namespace DeliveryMaster.DataModel
+{
+    internal class ObjectSetToObservableCollectionConverter
+    {
+    }
+}

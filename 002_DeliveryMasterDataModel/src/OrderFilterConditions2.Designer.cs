@@ -1,0 +1,17 @@
+namespace DeliveryMaster.DataModel
+{
+    #region UI filters
+
+    /// <summary>
+    /// OrderFilterConditions2.
+    /// </summary>
+    public class OrderFilterConditions2 : CommonFilterConditionsBase
+    {
+        /// <summary>Gets or sets SearchText.</summary>
+        public string SearchText { get; set; }
+
+        /// <summary>Gets or sets a value indicating whether InnerSearch.</summary>
+        public bool InnerSearch { get; set; }
+    }
+    #endregion
+}

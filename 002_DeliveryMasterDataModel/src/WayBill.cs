@@ -1,0 +1,7 @@
+namespace DeliveryMaster.DataModel
+{
+    public partial class WayBill
+    {
+        private string _CourierName  = string.Empty;
+    }
+}
