@@ -13,16 +13,9 @@ namespace DeliveryMaster.DataModel
         Warning = 1,
 
         /// <summary>Information.</summary>
-        Information = 2
-    }
+        Information = 2,
 
-    /// <summary>
-    /// ILogentryListener.
-    /// </summary>
-    public interface ILogentryListener
-    {
-        /// <summary>AddCustomLogEntry.</summary>
-        /// <param name="entry">Entry.</param>
-        void Add(CustomLogEntry entry);
+        /// <summary>Report.</summary>
+        Report = 3
     }
 }

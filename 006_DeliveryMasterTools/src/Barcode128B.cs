@@ -54,26 +54,7 @@ namespace DeliveryMaster.Tools
                 check += (i + 1) * int.Parse(code);
             }
             var checksum = check % 103;
-            if (!compress)
-            {
-                if (checksum < 95)
-                {
-                    checksum += 32;
-                }
-                else
-                {
-                    checksum += 50;
-                }
-
-                var checksumChar = (char)checksum;
-                var first = hash.CharCodes.Where(cc => cc.Value == checksumChar.ToString()).FirstOrDefault();
-                if (first.Key != null) 
-                    code = first.Key;
-                else
-                    code = "";
-            }
-           
-            print += (compress ? hash.Encodings[string.Format("{0:D2}", checksum)] : hash.Encodings[code]) + hash.Stop + hash.TermBar;
+            print += hash.Encodings[string.Format("{0:D2}", checksum)] + hash.Stop + hash.TermBar;
        
 
             var dv = new DrawingVisual();

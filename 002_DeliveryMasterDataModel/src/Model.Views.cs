@@ -1,6 +1,0 @@
-namespace DeliveryMaster.DataModel
-{
-    internal class ObjectSetToObservableCollectionConverter
-    {
-    }
-}
