@@ -1,5 +1,27 @@
 using System.Data.EntityClient;
+using System.Data.Metadata.Edm;
 using System.Data.Objects;
+using System.Data.Objects.DataClasses;
+
+[assembly: EdmSchemaAttribute()]
+#region EDM Relationship Metadata
+
+[assembly: EdmRelationshipAttribute("DeliveryMasterModel", "CarCarType", "CarType", RelationshipMultiplicity.One, typeof(DeliveryMaster.DataModel.CarType), "Car", RelationshipMultiplicity.Many, typeof(DeliveryMaster.DataModel.Car), true)]
+[assembly: EdmRelationshipAttribute("DeliveryMasterModel", "ClientTypeClient", "ClientType", RelationshipMultiplicity.One, typeof(DeliveryMaster.DataModel.ClientType), "Client", RelationshipMultiplicity.Many, typeof(DeliveryMaster.DataModel.Client), true)]
+[assembly: EdmRelationshipAttribute("DeliveryMasterModel", "CallsDeliveryClient", "Client", RelationshipMultiplicity.ZeroOrOne, typeof(DeliveryMaster.DataModel.Client), "CallsDelivery", RelationshipMultiplicity.Many, typeof(DeliveryMaster.DataModel.CallDelivery), true)]
+[assembly: EdmRelationshipAttribute("DeliveryMasterModel", "OrderCallDelivery", "Order", RelationshipMultiplicity.ZeroOrOne, typeof(DeliveryMaster.DataModel.Order), "CallDelivery", RelationshipMultiplicity.Many, typeof(DeliveryMaster.DataModel.CallDelivery), true)]
+[assembly: EdmRelationshipAttribute("DeliveryMasterModel", "WayBillCallDelivery", "WayBill", RelationshipMultiplicity.ZeroOrOne, typeof(DeliveryMaster.DataModel.WayBill), "CallDelivery", RelationshipMultiplicity.Many, typeof(DeliveryMaster.DataModel.CallDelivery), true)]
+[assembly: EdmRelationshipAttribute("DeliveryMasterModel", "CourierWayBill", "Courier", RelationshipMultiplicity.ZeroOrOne, typeof(DeliveryMaster.DataModel.Courier), "WayBill", RelationshipMultiplicity.Many, typeof(DeliveryMaster.DataModel.WayBill), true)]
+[assembly: EdmRelationshipAttribute("DeliveryMasterModel", "ClientProject", "Client", RelationshipMultiplicity.One, typeof(DeliveryMaster.DataModel.Client), "Project", RelationshipMultiplicity.Many, typeof(DeliveryMaster.DataModel.Project), true)]
+[assembly: EdmRelationshipAttribute("DeliveryMasterModel", "ClientOrder", "Client", RelationshipMultiplicity.ZeroOrOne, typeof(DeliveryMaster.DataModel.Client), "Order", RelationshipMultiplicity.Many, typeof(DeliveryMaster.DataModel.Order), true)]
+[assembly: EdmRelationshipAttribute("DeliveryMasterModel", "ClientOrder1", "Client", RelationshipMultiplicity.ZeroOrOne, typeof(DeliveryMaster.DataModel.Client), "Order", RelationshipMultiplicity.Many, typeof(DeliveryMaster.DataModel.Order), true)]
+[assembly: EdmRelationshipAttribute("DeliveryMasterModel", "CourierCar", "Courier", RelationshipMultiplicity.Many, typeof(DeliveryMaster.DataModel.Courier), "Car", RelationshipMultiplicity.Many, typeof(DeliveryMaster.DataModel.Car))]
+[assembly: EdmRelationshipAttribute("DeliveryMasterModel", "ClientRecipient", "Client", RelationshipMultiplicity.Many, typeof(DeliveryMaster.DataModel.Client), "Recipient", RelationshipMultiplicity.Many, typeof(DeliveryMaster.DataModel.Recipient))]
+[assembly: EdmRelationshipAttribute("DeliveryMasterModel", "RecipientProject", "Recipient", RelationshipMultiplicity.Many, typeof(DeliveryMaster.DataModel.Recipient), "Project", RelationshipMultiplicity.Many, typeof(DeliveryMaster.DataModel.Project))]
+[assembly: EdmRelationshipAttribute("DeliveryMasterModel", "ClientRecipient1", "Client", RelationshipMultiplicity.One, typeof(DeliveryMaster.DataModel.Client), "Recipient", RelationshipMultiplicity.ZeroOrOne, typeof(DeliveryMaster.DataModel.Recipient), true)]
+[assembly: EdmRelationshipAttribute("DeliveryMasterModel", "OrderOrderData", "Order", RelationshipMultiplicity.One, typeof(DeliveryMaster.DataModel.Order), "OrderData", RelationshipMultiplicity.ZeroOrOne, typeof(DeliveryMaster.DataModel.OrderData), true)]
+
+#endregion
 
 namespace DeliveryMaster.DataModel {
     #region Contexts

@@ -41,6 +41,30 @@ namespace DeliveryMaster.Tests
         }
 
         [Fact]
+        public void CallDeliveryOfAnotherBranchOrderIsCollapsed()
+        {
+            CallDelivery.IsCentralBranch = false;
+            var order = new Order { ID = 7, BranchID = 3, ShowAlways = false };
+            // UniqueID 5000012: made in branch 5 for an order of branch 3.
+            var foreign = new CallDelivery { ID = 12, UniqueID = 5000012, OrderID = 7, ToBranch = 3, SrcUniqueID = 3000012 };
+            foreign.Order = order;
+            Assert.True(foreign.IsCollapsed);
+
+            // Shown when the order is shown always, at the central branch, or for the order's branch.
+            order.ShowAlways = true;
+            Assert.False(foreign.IsCollapsed);
+            order.ShowAlways = false;
+            CallDelivery.IsCentralBranch = true;
+            Assert.False(foreign.IsCollapsed);
+            CallDelivery.IsCentralBranch = false;
+            var own = new CallDelivery { ID = 13, UniqueID = 3000013, OrderID = 7, ToBranch = 3, SrcUniqueID = 3000013 };
+            own.Order = order;
+            Assert.False(own.IsCollapsed);
+            // Not yet numbered by the store.
+            Assert.False(new CallDelivery { UniqueID = 0, OrderID = 7 }.IsCollapsed);
+        }
+
+        [Fact]
         public void CustomLogEntryTakesItsTextsFromTheException()
         {
             var entry = new CustomLogEntry
