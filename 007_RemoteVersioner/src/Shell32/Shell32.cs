@@ -7,6 +7,7 @@ using System.Collections;
 namespace Shell32
 {
 	[ComImport, DefaultMember("Title"), Guid("BBCBDE60-C3FF-11CE-8350-444553540000"), TypeIdentifier]
+	[InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
 	public interface Folder
 	{
 		/// <summary>
@@ -24,6 +25,7 @@ namespace Shell32
 	}
 
 	[ ComImport, TypeIdentifier, Guid("744129E0-CBE5-11CE-8350-444553540000") ]
+	[InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
 	public interface FolderItems : IEnumerable
 	{
 		[DispId(-4)]
