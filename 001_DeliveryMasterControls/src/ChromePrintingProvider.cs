@@ -27,7 +27,7 @@ namespace DeliveryMaster.Controls
         /// </summary>
         string foundChromePath;
         string scriptAddon = @"<script>
-            function onload(){
+            function printAndClose(){
 	            window.print();
                 setTimeout(function(){
                     window.close();
@@ -85,7 +85,7 @@ namespace DeliveryMaster.Controls
             {
                 // Replaces every "<body" with the script plus an onload attribute; HTML without
                 // "<body" is written unchanged and will not print by itself.
-                html = html.Replace("<body", scriptAddon + "<body onload=\"onload()\"");
+                html = html.Replace("<body", scriptAddon + "<body onload=\"printAndClose()\"");
                 // For example, id 12 and type 3 give "12_3.html" in the temp folder, so a repeat
                 // with the same id and type overwrites the earlier file.
                 var path = Path.GetTempPath() + id + "_" + type + ".html";

@@ -7,7 +7,6 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media;
 using DeliveryMaster.DataModel;
-using Kent.Boogaart.Windows.Controls;
 using DeliveryMaster.Tools;
 using System.Windows.Media.Animation;
 using System.Threading;

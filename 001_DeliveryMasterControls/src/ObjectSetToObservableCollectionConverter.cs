@@ -29,10 +29,7 @@ namespace DeliveryMaster.Controls
                         oc.Add(o);
                     }
                 });
-            if (!BindedCollectionStateManager.Instance.CollectionDictionary.ContainsKey(value))
-            {
-                BindedCollectionStateManager.Instance.CollectionDictionary.Add(value, oc);
-            }
+            BindedCollectionStateManager.Instance.CollectionDictionary[value] = oc;
             return oc;
         }
 
@@ -74,10 +71,7 @@ namespace DeliveryMaster.Controls
                 }
                 else if (value.GetType() == typeof(ObservableCollection<EntityObject>))
                 {
-                    if (!BindedCollectionStateManager.Instance.CollectionDictionary.ContainsKey(value))
-                    {
-                        BindedCollectionStateManager.Instance.CollectionDictionary.Add(value, value);
-                    }
+                    BindedCollectionStateManager.Instance.CollectionDictionary[value] = value;
                     return value;
                 }
             }

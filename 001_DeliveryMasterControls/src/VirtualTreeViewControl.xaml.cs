@@ -302,6 +302,11 @@ namespace DeliveryMaster.Controls
         private void AssignTreeViewItemSizeChanged()
         {
             var tvi = ItemContainerGenerator.ContainerFromIndex(0) as TreeViewItem;
+            if (tvi != null)
+            {
+                tvi.SizeChanged -= tvi_SizeChanged;
+                tvi.SizeChanged += tvi_SizeChanged;
+            }
         }
 
         private void tvi_SizeChanged(object sender, SizeChangedEventArgs e)

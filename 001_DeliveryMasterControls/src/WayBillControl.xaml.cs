@@ -12,7 +12,6 @@ using System.Windows.Data;
 using System.Media;
 using System.Windows.Controls.Primitives;
 using System.Collections.ObjectModel;
-using Kent.Boogaart.Windows.Controls;
 using System.Windows.Markup;
 using System.Runtime.InteropServices;
 using System.Windows.Input;
@@ -368,6 +367,15 @@ namespace DeliveryMaster.Controls
         public bool UseAdvancedZebraPrinting { get; set; }
 
         public bool ChromePrinting { get; set; }
+
+        public static readonly DependencyProperty EnableSoundsProperty =
+            DependencyProperty.Register("EnableSounds", typeof(bool), typeof(WayBillControl), new PropertyMetadata(false));
+
+        public bool EnableSounds
+        {
+            get { return (bool)GetValue(EnableSoundsProperty); }
+            set { SetValue(EnableSoundsProperty, value); }
+        }
 
         public bool TrackingEnabled
         {
@@ -986,7 +994,7 @@ namespace DeliveryMaster.Controls
                     EndDate = endDatePicker.SelectedDate.Value.Date.AddHours(23).AddMinutes(59).AddSeconds(59),
                     AllBranches = allBranchCheckBox.IsChecked ?? false,
                     CurrentBranchID = BranchID
-                }
+                }, null
             );
           
             UpdateSearchTextBoxContext();

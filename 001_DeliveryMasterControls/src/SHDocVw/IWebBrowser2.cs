@@ -5,6 +5,7 @@ namespace SHDocVw
     using System.Runtime.InteropServices;
 
     [ComImport, DefaultMember("Name"), Guid("D30C1661-CDAF-11D0-8A3E-00C04FC9E26E"), TypeIdentifier]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface IWebBrowser2 : IWebBrowserApp
     {
         [DispId(0)]

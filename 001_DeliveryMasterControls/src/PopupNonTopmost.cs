@@ -1,0 +1,37 @@
+using System;
+using System.Runtime.InteropServices;
+using System.Windows;
+using System.Windows.Controls.Primitives;
+using System.Windows.Interop;
+
+namespace DeliveryMaster.Controls
+{
+    /// <summary>A popup that, with Topmost false, does not stay above other applications' windows.</summary>
+    public class PopupNonTopmost : Popup
+    {
+        private static readonly IntPtr HWND_NOTOPMOST = new IntPtr(-2);
+        private const uint SWP_NOSIZE = 0x0001;
+        private const uint SWP_NOMOVE = 0x0002;
+        private const uint SWP_NOACTIVATE = 0x0010;
+
+        public PopupNonTopmost()
+        {
+            Topmost = true;
+        }
+
+        public bool Topmost { get; set; }
+
+        [DllImport("user32.dll")]
+        private static extern bool SetWindowPos(IntPtr hWnd, IntPtr hWndInsertAfter, int x, int y, int cx, int cy, uint flags);
+
+        protected override void OnOpened(EventArgs e)
+        {
+            base.OnOpened(e);
+            HwndSource source = Child == null ? null : PresentationSource.FromVisual(Child) as HwndSource;
+            if (!Topmost && source != null)
+            {
+                SetWindowPos(source.Handle, HWND_NOTOPMOST, 0, 0, 0, 0, SWP_NOMOVE | SWP_NOSIZE | SWP_NOACTIVATE);
+            }
+        }
+    }
+}

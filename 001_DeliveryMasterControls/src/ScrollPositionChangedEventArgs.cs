@@ -1,0 +1,11 @@
+using System;
+
+namespace DeliveryMaster.Controls
+{
+    public class ScrollPositionChangedEventArgs : EventArgs
+    {
+        public double CurrentPosition { get; set; }
+
+        public int TakeItems { get; set; }
+    }
+}
