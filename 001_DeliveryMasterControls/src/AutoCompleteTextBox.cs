@@ -36,7 +36,7 @@ namespace DeliveryMaster.Controls
             {
                 if (listBox.SelectedItem != null)
                 {
-                    SelectedItem = listBox.SelectedItem;
+                    SetCurrentValue(SelectedItemProperty, listBox.SelectedItem);
                 }
             };
             popup = new Popup { Child = listBox, PlacementTarget = this, Placement = PlacementMode.Bottom, StaysOpen = false };
@@ -165,7 +165,7 @@ namespace DeliveryMaster.Controls
                 return;
             }
             popup.IsOpen = false;
-            SelectedItem = item;
+            SetCurrentValue(SelectedItemProperty, item);
             ShowSelectedItem();
             Focus();
             CaretIndex = Text.Length;

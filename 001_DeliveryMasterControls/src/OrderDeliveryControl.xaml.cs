@@ -18,9 +18,12 @@ namespace DeliveryMaster.Controls
 
         private void OrderDeliveryControl_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
+            if (e.OldValue is CallDelivery)
+                (e.OldValue as CallDelivery).PropertyChanged -= new System.ComponentModel.PropertyChangedEventHandler(OrderDeliveryControl_PropertyChanged);
             if (e.NewValue is CallDelivery)
             {
                 (e.NewValue as CallDelivery).PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(OrderDeliveryControl_PropertyChanged);
+                OrderDeliveryControl_PropertyChanged(e.NewValue, new System.ComponentModel.PropertyChangedEventArgs("ClientID"));
             }
         }
 
@@ -32,6 +35,8 @@ namespace DeliveryMaster.Controls
                 {
                     this.clientNameTextBox.Text = (sender as CallDelivery).Client.ClientName;
                 }
+                else
+                    this.clientNameTextBox.Text = "";
             }
         }
     }

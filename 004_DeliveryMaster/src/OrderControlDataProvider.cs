@@ -37,7 +37,7 @@ namespace DeliveryMaster
         {
             if (typeof(T) == typeof(Order))
             {
-                int maxID = ModelContainer.Orders.Max(o => o.ID);
+                int maxID = ModelContainer.Orders.Select(o => (int?)o.ID).Max() ?? 0;
                 if (maxID < 10000001) 
                 {
                     maxID = 10000001;
@@ -241,9 +241,10 @@ namespace DeliveryMaster
                     {
                         if ((bool)upperBound)
                         {
-                            ModelContainer.Orders.OrderBy(o => o.ID).Take(500)
+                            ModelContainer.Orders.OrderBy(o => o.ID)
                                 .Where(o => (SqlFunctions.StringConvert((double)o.ID).IndexOf((string)lowerBound) != -1) || 
                                         (o.AlternateID.IndexOf((string)lowerBound) != -1))
+                                .Take(500)
                                 .ToList()
                                 .ForEach(oo => { filteredOrders.Add(oo); });
                             
@@ -258,11 +259,12 @@ namespace DeliveryMaster
                     } 
                     else if ((bool)upperBound)
                     {
-                        ModelContainer.Orders.OrderBy(o => o.ID).Take(500)
+                        ModelContainer.Orders.OrderBy(o => o.ID)
                             .Where(o => ((o.ArchitectID != null && o.Architect.ClientName.IndexOf(lowerBoundStr) != -1) || 
                                          (o.CustomerID != null && o.Customer.ClientName.IndexOf(lowerBoundStr) != -1) ||
                                          (o.CustomerID == null && o.OrderData.Payment.IndexOf(lowerBoundStr) != -1) ||
                                          (o.ArchitectID == null && o.OrderData.Owner.IndexOf(lowerBoundStr) != -1)))
+                                .Take(500)
                                 .ToList()
                                     .ForEach(oo => { filteredOrders.Add(oo); });
                     }
