@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Data.Objects.DataClasses;
 
-using CM.Utils;
-
 using DeliveryMaster.DataModel;
 using System.Collections.ObjectModel;
 using System.Data.Objects;

@@ -12,7 +12,6 @@ using System.Data.SqlClient;
 using MySql.Data.MySqlClient;
 using DeliveryMaster.Controls;
 using System.Windows.Threading;
-using DeliveryMaster.Printing;
 using DeliveryMaster.Tools;
 using DeliveryMaster.Properties;
 using System.Web;

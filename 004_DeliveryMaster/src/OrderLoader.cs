@@ -116,6 +116,7 @@ namespace DeliveryMaster
                         if (GetIsLoadingGlobal(modelContainer))
                         {
                             ModelContainerHelper.Locked = false;
+                            StartTimer(30 * 1000);
                             return;
                         }
 

@@ -2,7 +2,6 @@ using System.Security.Cryptography;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using DeliveryMaster.DynamicTabControlExt;
 
 namespace DeliveryMaster
 {

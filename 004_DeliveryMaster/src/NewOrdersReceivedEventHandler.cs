@@ -1,0 +1,6 @@
+using System;
+
+namespace DeliveryMaster
+{
+    public delegate void NewOrdersReceivedEventHandler(object sender, EventArgs e);
+}

@@ -1,0 +1,115 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Configuration;
+using System.Data.EntityClient;
+using System.IO;
+using System.Text;
+using DeliveryMaster.Controls;
+using DeliveryMaster.DataModel;
+using DeliveryMaster.Properties;
+using DeliveryMaster.Tools;
+using Xunit;
+
+namespace DeliveryMaster.Tests
+{
+    public class AppTests
+    {
+        private static string Php(string value)
+        {
+            return "s:" + value.Length + ":\"" + value + "\";";
+        }
+
+        private static string Base64(Encoding encoding, string text)
+        {
+            return Convert.ToBase64String(encoding.GetBytes(text));
+        }
+
+        [Fact]
+        public void PhpSerializerReadsTheDeliveriesOfAnOrder()
+        {
+            // SendTo as the order site stores it: the values in base64, the second receiver in windows-1255.
+            string sendTo = "a:2:{i:0;a:3:{" + Php("cname1") + Php(Base64(Encoding.UTF8, "\u05D0\u05D1\u05D9")) + Php("qty1") + Php(Base64(Encoding.UTF8, "2"))
+                + Php("t1") + Php(Base64(Encoding.UTF8, "Herzl 1")) + "}i:1;a:3:{" + Php("cname2") + Php(Base64(Encoding.GetEncoding(1255), "\u05D3\u05E0\u05D4"))
+                + Php("qty2") + Php(Base64(Encoding.UTF8, "1")) + Php("t2") + Php(Base64(Encoding.UTF8, "Jaffa 5")) + "}}";
+
+            Hashtable deliveries = new PhpSerializer().Unserialize(sendTo, true);
+
+            Assert.Equal(2, deliveries.Count);
+            Hashtable first = (Hashtable)deliveries[0];
+            Assert.Equal("\u05D0\u05D1\u05D9", first["cname1"]);
+            Assert.Equal("2", first["qty1"]);
+            Assert.Equal("Herzl 1", first["t1"]);
+            Hashtable second = (Hashtable)deliveries[1];
+            Assert.Equal("\u05D3\u05E0\u05D4", second["cname2"]);
+            Assert.Equal("Jaffa 5", second["t2"]);
+        }
+
+        [Fact]
+        public void PhpMD5ConverterGivesTheHexDigest()
+        {
+            Assert.Equal("5f4dcc3b5aa765d61d8327deb882cf99", PhpMD5Converter.MD5("password"));
+        }
+
+        [Fact]
+        public void EncodingPatcherDecodesWindows1255ReadAsLatin1()
+        {
+            string asRead = Encoding.GetEncoding("iso-8859-1").GetString(Encoding.GetEncoding(1255).GetBytes("\u05E9\u05DC\u05D5\u05DD 5"));
+
+            Assert.Equal("\u05E9\u05DC\u05D5\u05DD 5", EncodingPatcher.ConvertEncoding((object)asRead));
+            Assert.Equal("Herzl street 5", EncodingPatcher.ConvertEncoding("Herzl street 5"));
+        }
+
+        [Fact]
+        public void ModelContainerManagerAddsThePasswordUnlessIntegratedSecurity()
+        {
+            ModelContainerHelper.Connection = new EntityConnection("metadata=res://*/DeliveryMasterModel.csdl|res://*/DeliveryMasterModel.ssdl|res://*/DeliveryMasterModel.msl;"
+                + "provider=System.Data.SqlClient;provider connection string=\"Data Source=.\\SQLEXPRESS;Initial Catalog=DeliveryMaster;User ID=dm\"");
+            try
+            {
+                Settings.Default.Password = "secret";
+                Settings.Default.IntegratedSecurity = false;
+                Assert.Equal("Data Source=.\\SQLEXPRESS;Initial Catalog=DeliveryMaster;User ID=dm;Password=secret", ModelContainerManager.GetConnectionString());
+
+                Settings.Default.IntegratedSecurity = true;
+                Assert.Equal("Data Source=.\\SQLEXPRESS;Initial Catalog=DeliveryMaster;User ID=dm", ModelContainerManager.GetConnectionString());
+            }
+            finally
+            {
+                ModelContainerHelper.Connection = null;
+            }
+            Assert.Equal("Data Source=.\\SQLEXPRESS;Initial Catalog=DeliveryMaster;Integrated Security=True", ModelContainerManager.GetConnectionString());
+        }
+
+        [Fact]
+        public void LocalStorageFileSettingsProviderKeepsTheSettings()
+        {
+            string data = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
+            string folder = Path.Combine(Path.GetTempPath(), "settings-" + Guid.NewGuid().ToString("N"));
+            // The provider keeps settings.bin in the local application data folder.
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", folder);
+            try
+            {
+                var properties = new SettingsPropertyCollection();
+                properties.Add(new SettingsProperty("SelectedBranch") { PropertyType = typeof(int), DefaultValue = "1" });
+                properties.Add(new SettingsProperty("BranchList") { PropertyType = typeof(List<Branch>) });
+                var values = new SettingsPropertyValueCollection();
+                values.Add(new SettingsPropertyValue(properties["SelectedBranch"]) { PropertyValue = 7 });
+                values.Add(new SettingsPropertyValue(properties["BranchList"]) { PropertyValue = new List<Branch> { new Branch { ID = 7, Name = "North" } } });
+                var context = new SettingsContext();
+                context["GroupName"] = "DeliveryMaster.Properties.Settings";
+
+                new LocalStorageFileSettingsProvider().SetPropertyValues(context, values);
+                SettingsPropertyValueCollection loaded = new LocalStorageFileSettingsProvider().GetPropertyValues(context, properties);
+
+                Assert.Equal(7, loaded["SelectedBranch"].PropertyValue);
+                Assert.Equal("North", ((List<Branch>)loaded["BranchList"].PropertyValue)[0].Name);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("XDG_DATA_HOME", data);
+                Directory.Delete(folder, true);
+            }
+        }
+    }
+}
