@@ -31,8 +31,7 @@ namespace DeliveryMaster
                     Fax = "",
                     Email = "",
                     Comments = "",
-                    IsVisible = true,
-                    ModifDate = DateTime.Now
+                    IsVisible = true
                 };
                 ModelContainer.Clients.AddObject(c);
                 Save();
