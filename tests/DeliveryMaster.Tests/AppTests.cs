@@ -82,6 +82,34 @@ namespace DeliveryMaster.Tests
         }
 
         [Fact]
+        public void CheckPersistentParametersMakesLoadedSettingsUsable()
+        {
+            Settings.Default.Range = "100 - x";
+            Settings.Default.DisplayClientCount = 0;
+            Settings.Default.Persistence = null;
+            Settings.Default.CheckPersistentParameters();
+            Assert.Equal("", Settings.Default.Range);
+            Assert.Equal(20, Settings.Default.DisplayClientCount);
+            Assert.NotNull(Settings.Default.Persistence);
+
+            Settings.Default.Range = "100-200";
+            Settings.Default.CheckPersistentParameters();
+            Assert.Equal("100-200", Settings.Default.Range);
+        }
+
+        [Fact]
+        public void OMConnectionStringProperKeepsTheDatabaseAndPassword()
+        {
+            Settings.Default.OMConnectionString = "Server=localhost;Database=site1_new;Uid=dm;Pwd=secret";
+
+            var proper = new MySql.Data.MySqlClient.MySqlConnectionStringBuilder(Settings.Default.OMConnectionStringProper);
+
+            Assert.Equal("site1_new", proper.Database);
+            Assert.Equal("secret", proper.Password);
+            Assert.True(proper.ConvertZeroDateTime);
+        }
+
+        [Fact]
         public void LocalStorageFileSettingsProviderKeepsTheSettings()
         {
             string data = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
