@@ -78,8 +78,12 @@ namespace DeliveryMaster.Controls
         {
             editor.Text = Text;
             Content = editor;
-            editor.Focus();
-            editor.SelectAll();
+            // The editor can take the focus once it is laid out.
+            Dispatcher.BeginInvoke(new System.Action(() =>
+            {
+                editor.Focus();
+                editor.SelectAll();
+            }), System.Windows.Threading.DispatcherPriority.Input);
         }
 
         private void EndEdit(bool commit, bool confirmed)
