@@ -27,8 +27,6 @@ namespace DeliveryMaster.Controls
         public static readonly DependencyProperty PrintPasswordProperty =
             DependencyProperty.Register("PrintPassword", typeof(string), typeof(OrdersControl));
 
-        private static readonly Guid SID_SWebBrowserApp = new Guid("0002DF05-0000-0000-C000-000000000046");
-
         private ISpecialOrderLoader specialOrderLoader;
         private bool hasBrivevio;
         private bool firstLoad = true;
@@ -577,13 +575,7 @@ namespace DeliveryMaster.Controls
             }
             else if (zebra)
             {
-                string fileNameToPrint = Path.GetTempPath() + "OrderZebra" + order.ID + ".txt";
-                File.WriteAllText(fileNameToPrint, PatchTextParser.ParseText(doc), Encoding.ASCII);
-                System.Diagnostics.Process process = new System.Diagnostics.Process();
-                process.StartInfo.Arguments = "/P " + fileNameToPrint;
-                process.StartInfo.FileName = "notepad.exe";
-                process.StartInfo.CreateNoWindow = true;
-                process.Start();
+                WayBillControl.PrintOnZebra(Path.GetTempPath() + "OrderZebra" + order.ID + ".txt", doc);
             }
             else
             {
@@ -645,13 +637,7 @@ namespace DeliveryMaster.Controls
             {
                 return;
             }
-            WayBillControl.IServiceProvider serviceProvider = (WayBillControl.IServiceProvider)printerHelperWebBrowser.Document;
-            Guid sidWebBrowserApp = SID_SWebBrowserApp;
-            Guid IID_IWebBrowser2 = typeof(SHDocVw.IWebBrowser2).GUID;
-            SHDocVw.IWebBrowser2 webBrowser = (SHDocVw.IWebBrowser2)serviceProvider.QueryService(ref sidWebBrowserApp, ref IID_IWebBrowser2);
-
-            object o = null;
-            webBrowser.ExecWB(SHDocVw.OLECMDID.OLECMDID_PRINT, (ShowPrinterSetup && checkPrint) ? SHDocVw.OLECMDEXECOPT.OLECMDEXECOPT_PROMPTUSER : SHDocVw.OLECMDEXECOPT.OLECMDEXECOPT_DONTPROMPTUSER, ref o, ref o);
+            WayBillControl.PrintDocument(printerHelperWebBrowser, ShowPrinterSetup && checkPrint);
             checkPrint = false;
             MarkPrinted(printedOrder);
             printedOrder = null;

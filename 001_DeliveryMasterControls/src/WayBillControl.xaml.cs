@@ -840,16 +840,21 @@ namespace DeliveryMaster.Controls
                 printerHelperWebBrowser.NavigateToString(doc);
             } else
             {
-                String fileNameToPrint = Path.GetTempPath() + "WBZebra" + wb.ID + ".txt";
-                StreamWriter fileWriter = new StreamWriter(fileNameToPrint, false, System.Text.Encoding.ASCII);
-                fileWriter.Write(PatchTextParser.ParseText(doc));
-                fileWriter.Close();
-                Process process = new Process();
-                process.StartInfo.Arguments = "/P " + fileNameToPrint;
-                process.StartInfo.FileName = "notepad.exe";
-                process.StartInfo.CreateNoWindow = true;
-                process.Start();
+                PrintOnZebra(Path.GetTempPath() + "WBZebra" + wb.ID + ".txt", doc);
             }
+        }
+
+        /// <summary>Prints a filled Zebra template as ASCII text through notepad.</summary>
+        internal static void PrintOnZebra(string fileNameToPrint, string doc)
+        {
+            StreamWriter fileWriter = new StreamWriter(fileNameToPrint, false, System.Text.Encoding.ASCII);
+            fileWriter.Write(PatchTextParser.ParseText(doc));
+            fileWriter.Close();
+            Process process = new Process();
+            process.StartInfo.Arguments = "/P " + fileNameToPrint;
+            process.StartInfo.FileName = "notepad.exe";
+            process.StartInfo.CreateNoWindow = true;
+            process.Start();
         }
 
         private string PrepareTemplate(WayBill wb)
@@ -939,14 +944,20 @@ namespace DeliveryMaster.Controls
 
         private void printerHelperWebBrowser_Navigated(object sender, NavigationEventArgs e)
         {
-            IServiceProvider serviceProvider = (IServiceProvider)printerHelperWebBrowser.Document;
+            PrintDocument(printerHelperWebBrowser, ShowPrinterSetup && checkPrint);
+            checkPrint = false;
+        }
+
+        /// <summary>Prints the page the browser shows, asking for the printer when promptUser.</summary>
+        internal static void PrintDocument(WebBrowser browser, bool promptUser)
+        {
+            IServiceProvider serviceProvider = (IServiceProvider)browser.Document;
             Guid sidWebBrowserApp = SID_SWebBrowserApp;
             Guid IID_IWebBrowser2 = typeof(SHDocVw.IWebBrowser2).GUID;
             SHDocVw.IWebBrowser2 webBrowser = (SHDocVw.IWebBrowser2)serviceProvider.QueryService(ref sidWebBrowserApp, ref IID_IWebBrowser2);
 
             object o = null;
-            webBrowser.ExecWB(SHDocVw.OLECMDID.OLECMDID_PRINT, (ShowPrinterSetup && checkPrint) ? SHDocVw.OLECMDEXECOPT.OLECMDEXECOPT_PROMPTUSER : SHDocVw.OLECMDEXECOPT.OLECMDEXECOPT_DONTPROMPTUSER, ref o, ref o);
-            checkPrint = false;
+            webBrowser.ExecWB(SHDocVw.OLECMDID.OLECMDID_PRINT, promptUser ? SHDocVw.OLECMDEXECOPT.OLECMDEXECOPT_PROMPTUSER : SHDocVw.OLECMDEXECOPT.OLECMDEXECOPT_DONTPROMPTUSER, ref o, ref o);
         }
 
         // Enter additonal call delivery mode
