@@ -2,7 +2,6 @@ using System;
 using System.Collections.ObjectModel;
 using System.Data.EntityClient;
 using System.Data.SqlClient;
-using System.Linq;
 using System.Reflection;
 using System.Windows;
 using System.Windows.Threading;
@@ -87,15 +86,7 @@ namespace DeliveryMaster
             {
                 using (DeliveryMasterModelContainer ctx = ModelContainerManager.GetContainer())
                 {
-                    GlobalSetting setting = ctx.GlobalSettings.Where(g => g.Name == "OrderDownloaderWorks").FirstOrDefault();
-                    if (setting == null)
-                    {
-                        setting = new GlobalSetting { Name = "OrderDownloaderWorks" };
-                        ctx.GlobalSettings.AddObject(setting);
-                    }
-                    setting.Value = working.ToString();
-                    setting.Modified = DateTime.Now;
-                    ctx.SaveChanges();
+                    ModelContainerManager.SetGlobalSetting(ctx, "OrderDownloaderWorks", working.ToString());
                 }
             }
             catch

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using DeliveryMaster.DataModel;
 using DeliveryMaster.Properties;
 
@@ -18,6 +19,20 @@ namespace DeliveryMaster
                 return new DeliveryMasterModelContainer(AddPassword(ModelContainerHelper.Connection.ConnectionString, true));
             else
                 return new DeliveryMasterModelContainer();
+        }
+        /// <summary>Writes a GlobalSettings row by name, creating it if missing.</summary>
+        public static void SetGlobalSetting(DeliveryMasterModelContainer modelContainer, string name, string value)
+        {
+            GlobalSetting setting = modelContainer.GlobalSettings.Where(s => s.Name == name).FirstOrDefault();
+            if (setting == null)
+            {
+                setting = new GlobalSetting();
+                setting.Name = name;
+                modelContainer.GlobalSettings.AddObject(setting);
+            }
+            setting.Modified = DateTime.Now;
+            setting.Value = value;
+            modelContainer.SaveChanges();
         }
         public static string GetConnectionString()
         {

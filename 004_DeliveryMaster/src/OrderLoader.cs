@@ -508,16 +508,7 @@ namespace DeliveryMaster
             try
             {
                 // Если эта настройка отсутствует, то создаем её принудительно
-                GlobalSetting setting = modelContainer.GlobalSettings.Where(s => s.Name == ORDER_LOADING_GLOBAL).FirstOrDefault();
-                if(setting == null)
-                {
-                    setting = new GlobalSetting();
-                    setting.Name = ORDER_LOADING_GLOBAL;
-                    modelContainer.GlobalSettings.AddObject(setting);
-                }
-                setting.Modified = DateTime.Now;
-                setting.Value = v.ToString();
-                modelContainer.SaveChanges();
+                ModelContainerManager.SetGlobalSetting(modelContainer, ORDER_LOADING_GLOBAL, v.ToString());
             }
             catch { }
         }
