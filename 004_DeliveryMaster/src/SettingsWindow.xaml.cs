@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Data.Common;
 using System.Data.SqlClient;
 using System.Linq;
 using System.Windows;
@@ -54,37 +55,30 @@ namespace DeliveryMaster
 
         private void testMainButton_Click(object sender, RoutedEventArgs e)
         {
-            try
-            {
-                using (SqlConnection connection = new SqlConnection(App.MainConnectionString()))
-                {
-                    connection.Open();
-                }
-                Settings.Default.IsMainConnectionTestSucceed = true;
-                MessageBox.Show("Connected to the main database.", Title);
-            }
-            catch (Exception ex)
-            {
-                Settings.Default.IsMainConnectionTestSucceed = false;
-                MessageBox.Show("No connection to the main database: " + ex.Message, Title);
-            }
+            Settings.Default.IsMainConnectionTestSucceed = TryOpen(new SqlConnection(App.MainConnectionString()), "the main database");
         }
 
         private void testOMButton_Click(object sender, RoutedEventArgs e)
         {
+            Settings.Default.IsOMConnectionTestSucceed = TryOpen(new MySqlConnection(Settings.Default.OMConnectionStringProper), "the order site's database");
+        }
+
+        /// <summary>Opens the connection once and tells the user whether it worked.</summary>
+        private bool TryOpen(DbConnection connection, string database)
+        {
             try
             {
-                using (MySqlConnection connection = new MySqlConnection(Settings.Default.OMConnectionStringProper))
+                using (connection)
                 {
                     connection.Open();
                 }
-                Settings.Default.IsOMConnectionTestSucceed = true;
-                MessageBox.Show("Connected to the order site's database.", Title);
+                MessageBox.Show("Connected to " + database + ".", Title);
+                return true;
             }
             catch (Exception ex)
             {
-                Settings.Default.IsOMConnectionTestSucceed = false;
-                MessageBox.Show("No connection to the order site's database: " + ex.Message, Title);
+                MessageBox.Show("No connection to " + database + ": " + ex.Message, Title);
+                return false;
             }
         }
 
