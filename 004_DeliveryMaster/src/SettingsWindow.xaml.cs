@@ -55,20 +55,20 @@ namespace DeliveryMaster
 
         private void testMainButton_Click(object sender, RoutedEventArgs e)
         {
-            Settings.Default.IsMainConnectionTestSucceed = TryOpen(new SqlConnection(App.MainConnectionString()), "the main database");
+            Settings.Default.IsMainConnectionTestSucceed = TryOpen(() => new SqlConnection(App.MainConnectionString()), "the main database");
         }
 
         private void testOMButton_Click(object sender, RoutedEventArgs e)
         {
-            Settings.Default.IsOMConnectionTestSucceed = TryOpen(new MySqlConnection(Settings.Default.OMConnectionStringProper), "the order site's database");
+            Settings.Default.IsOMConnectionTestSucceed = TryOpen(() => new MySqlConnection(Settings.Default.OMConnectionStringProper), "the order site's database");
         }
 
-        /// <summary>Opens the connection once and tells the user whether it worked.</summary>
-        private bool TryOpen(DbConnection connection, string database)
+        /// <summary>Opens the connection once and tells the user whether it worked; a bad connection string fails too.</summary>
+        private bool TryOpen(Func<DbConnection> connect, string database)
         {
             try
             {
-                using (connection)
+                using (DbConnection connection = connect())
                 {
                     connection.Open();
                 }
