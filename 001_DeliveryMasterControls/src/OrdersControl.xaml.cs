@@ -260,6 +260,7 @@ namespace DeliveryMaster.Controls
                 return;
             }
             DataProvider.AddTo<Order, Order>(order, order);
+            EnableButtons(false);
             SelectOrder(order.ID);
         }
 
@@ -269,6 +270,7 @@ namespace DeliveryMaster.Controls
             if (DataProvider.GetIsExtra())
             {
                 DataProvider.AddTo<Order, Order>(order, order);
+                EnableButtons(false);
             }
             else if (!ordersListBox.Items.Contains(order))
             {
@@ -407,7 +409,7 @@ namespace DeliveryMaster.Controls
         {
             Client customer = customerTextBox.SelectedItem as Client;
             Order order = SelectedOrder;
-            if (order != null && customer != null && order.Customer != customer)
+            if (order != null && customer != null && (order.Customer != customer || !order.IsBindedToCustomer))
             {
                 order.Customer = customer;
                 order.NeedSigning = customer.NeedSigning;
@@ -433,6 +435,7 @@ namespace DeliveryMaster.Controls
             if (SelectedOrder != null && OnBreakBinding != null)
             {
                 OnBreakBinding(this, new BreakBindingEventArgs { SrcOrder = SelectedOrder });
+                EnableButtons(false);
             }
         }
 
@@ -629,6 +632,7 @@ namespace DeliveryMaster.Controls
         {
             order.IsPrinted = true;
             DataProvider.Save();
+            EnableButtons(false);
         }
 
         private void printerHelperWebBrowser_LoadCompleted(object sender, NavigationEventArgs e)
@@ -650,7 +654,7 @@ namespace DeliveryMaster.Controls
         private string[] ScannedFiles(Order order)
         {
             return (!String.IsNullOrEmpty(ScanPath) && Directory.Exists(ScanPath))
-                ? Directory.GetFiles(ScanPath, order.ID + "*")
+                ? Directory.GetFiles(ScanPath, order.ID + "*").Where(f => Regex.IsMatch(Path.GetFileName(f), "^" + order.ID + @"\D")).ToArray()
                 : new string[0];
         }
 

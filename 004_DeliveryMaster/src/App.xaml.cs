@@ -41,7 +41,9 @@ namespace DeliveryMaster
                 InitialCatalog = Settings.Default.DatabaseName,
                 IntegratedSecurity = Settings.Default.IntegratedSecurity,
                 // Lazy loads and refreshes run while a query is still being read.
-                MultipleActiveResultSets = true
+                MultipleActiveResultSets = true,
+                // Order download and the calls' sync check open their own contexts from this string.
+                PersistSecurityInfo = true
             };
             if (!Settings.Default.IntegratedSecurity)
             {

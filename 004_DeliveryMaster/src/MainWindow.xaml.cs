@@ -171,6 +171,7 @@ namespace DeliveryMaster
                 ordersControl.IsPrintUnbinded = Settings.Default.IsPrintUnbinded;
                 customLogViewerListBox.ItemsSource = (App.Current as App).LogEntries;
                 callDeliveryControl.DataProvider = new CallDeliveryControlDataProvider();
+                callDeliveryControl.DataProvider.DisplayClientCount = Settings.Default.DisplayClientCount;
 
                 Binding callDeliveryBinding = new Binding
                 {

@@ -126,7 +126,7 @@ namespace DeliveryMaster
 
                         try
                         {
-                            int maxOrderID = modelContainer.Orders.Count() > 0 ? modelContainer.Orders.OrderByDescending(o1 => o1.ID).Where(o1 => o1.ID < 10000000).First().ID : 0;
+                            int maxOrderID = modelContainer.Orders.Any(o1 => o1.ID < 10000000) ? modelContainer.Orders.OrderByDescending(o1 => o1.ID).Where(o1 => o1.ID < 10000000).First().ID : 0;
 
                             if (Properties.Settings.Default.OrderStartDownloadId == 0)
                             {
