@@ -109,7 +109,7 @@ namespace DeliveryMaster.Tools
             encoder.Frames.Add(BitmapFrame.Create(rtb));
             encoder.QualityLevel = 100;
 
-            var codeFilePath = Path.GetTempPath() + input + ".jpg";
+            var codeFilePath = Path.GetTempPath() + string.Join("_", input.Split(Path.GetInvalidFileNameChars())) + ".jpg";
             
             using (Stream s = File.Create(codeFilePath))
             {

@@ -14,6 +14,12 @@ namespace DeliveryMaster.Tools
         {
             var data = "";
 
+            // Code C takes digits in pairs: an odd count gets a leading zero, as in Code128c.
+            if (dataToEncode.Length % 2 == 1)
+            {
+                dataToEncode = '0' + dataToEncode;
+            }
+
             for (var i = 0; i < dataToEncode.Length / 2; i++)
             {
                 char character = (char)int.Parse(dataToEncode.Substring(i * 2, 2));

@@ -12,7 +12,9 @@ namespace DeliveryMaster.Tests
         public void QrCodeHelperWritesThePngOfTheCode()
         {
             const string link = "http://site1.orders.example/order.php?id=10000123";
-            string path = QrCodeHelper.CreateCode("qr-test-" + System.Guid.NewGuid().ToString("N"), link);
+            // A name with a path character still gives a file in the temporary folder.
+            string path = QrCodeHelper.CreateCode("qr/test-" + System.Guid.NewGuid().ToString("N"), link);
+            Assert.Equal(Path.GetFullPath(Path.GetTempPath()), Path.GetFullPath(Path.GetDirectoryName(path) + "/"));
 
             var expected = new QRCodeGenerator().CreateQrCode(link, QRCodeGenerator.ECCLevel.H).ModuleMatrix;
             int modules = expected.Count - 8;
@@ -32,6 +34,14 @@ namespace DeliveryMaster.Tests
                 Assert.True(bitmap.GetPixel(1, 1).GetBrightness() > 0.5f);
             }
             File.Delete(path);
+        }
+
+        [Fact]
+        public void Code128CExPairsTheDigitsOfAnOddNumber()
+        {
+            // 123 is encoded as the pairs 01 and 23.
+            Assert.Equal("\u0001\u0017", BarcodeHelper.Code128CEx("123"));
+            Assert.Equal("\u000c\u0022", BarcodeHelper.Code128CEx("1234"));
         }
     }
 }
