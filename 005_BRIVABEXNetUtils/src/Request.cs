@@ -12,12 +12,14 @@ namespace BRIVABEX.NetUtils
             LastError=null;
             try
             {
-                var wc = new WebClient();
-                var strMysqlEnabled=wc.DownloadString("https://srv1.db-access.example/ipenable.php?securityToken=YOUR_SECURITY_TOKEN");
-
-                if(!string.IsNullOrEmpty(strMysqlEnabled))
+                using (var wc = new WebClient())
                 {
-                    return true;
+                    var strMysqlEnabled=wc.DownloadString("https://srv1.db-access.example/ipenable.php?securityToken=YOUR_SECURITY_TOKEN");
+
+                    if(!string.IsNullOrEmpty(strMysqlEnabled))
+                    {
+                        return true;
+                    }
                 }
             }
             catch(Exception ex)
