@@ -31,10 +31,10 @@ namespace UpdateCheck
                 return;
             }
 
-            // The unpack step runs on a download thread and needs the Windows shell.
+            // A failed download and the unpack step (which needs the Windows shell) end on a download thread.
             AppDomain.CurrentDomain.UnhandledException += (s, e) =>
             {
-                Console.WriteLine("Unpacking failed: " + ((Exception)e.ExceptionObject).Message);
+                Console.WriteLine("Update failed: " + ((Exception)e.ExceptionObject).Message);
                 Environment.Exit(1);
             };
             ManualResetEvent finished = new ManualResetEvent(false);

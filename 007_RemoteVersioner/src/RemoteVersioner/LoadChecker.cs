@@ -45,6 +45,9 @@ namespace RemoteVersioner
 
 		void Downloader_DownloadFileCompleted(object sender, System.ComponentModel.AsyncCompletedEventArgs e)
 		{
+			if (e.Error != null)
+				throw e.Error ;
+
 			if (!Directory.Exists(destDir))
 				Directory.CreateDirectory(destDir) ;
 			
@@ -80,8 +83,9 @@ namespace RemoteVersioner
 		{
 			version = GetCurrentVersion() ;
 
-			WebClient downloader = new WebClient() ;
-			byte[] data = downloader.DownloadData(CheckURL + "/version.txt");
+			byte[] data ;
+			using (WebClient downloader = new WebClient())
+				data = downloader.DownloadData(CheckURL + "/version.txt");
 			string loadedVersion = new string(Encoding.UTF8.GetChars(data)).Trim();
 			
 			bool newVersionAvailable = (!loadedVersion.Equals(version)) ;
@@ -97,7 +101,7 @@ namespace RemoteVersioner
 			if (Directory.Exists(path))
 				Directory.Delete(path, true) ;
 
-			string dest = path + "\\" + version + ".zip" ;
+			string dest = path + "\\" + Path.GetFileName(version) + ".zip" ;
 			Directory.CreateDirectory(path) ;
 
 			downloader.DownloadFileAsync(new Uri(CheckURL + "/" + version + ".zip"), dest, dest) ;
