@@ -43,7 +43,7 @@ namespace DeliveryMaster.Controls
                 {
                     string[] rs = Range.Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
                     startID = Convert.ToInt32(rs[0].Trim());
-                    endID =Convert.ToInt32(rs[1].Trim());
+                    endID =Convert.ToInt32(rs[rs.Length - 1].Trim());
                 }
                 else
                 {

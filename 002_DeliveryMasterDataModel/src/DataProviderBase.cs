@@ -130,6 +130,7 @@ namespace DeliveryMaster.DataModel
                 // so callers get the context back with its connection reopened.
                 if (dmc.Connection.State == ConnectionState.Broken)
                 {
+                    dmc.Connection.Close();
                     dmc.Connection.Open();
                 }
 
@@ -209,10 +210,11 @@ namespace DeliveryMaster.DataModel
                     if (!String.IsNullOrEmpty(sd.Range))
                     {
                         // A range such as "100-200" gives startID 100 and endID 200, and clients
-                        // numbered 100 through 200 are left out of the results.
+                        // numbered 100 through 200 are left out of the results; a single number
+                        // leaves out that client alone.
                         string[] range = sd.Range.Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
                         startID = Convert.ToInt32(range[0].Trim());
-                        endID = Convert.ToInt32(range[1].Trim());
+                        endID = Convert.ToInt32(range[range.Length - 1].Trim());
                     }
 
                     // The query runs on a new thread so the caller gets the collection back at
@@ -221,7 +223,8 @@ namespace DeliveryMaster.DataModel
                         (o) =>
                         {
                             // Raised while the thread queries the shared context; the dispatcher
-                            // callbacks below poll this flag before touching the context.
+                            // callbacks below poll this flag, and take the context's lock, before
+                            // touching the context.
                             _lock = true;
 
                             DeliveryMasterModelContainer dmc = this.ModelContainer;
@@ -232,27 +235,32 @@ namespace DeliveryMaster.DataModel
                                 {
                                     List<Client> result = null;
 
-                                    // Internal search matches the text anywhere in the name or in
-                                    // the client number as text, skipping clients numbered 0;
-                                    // otherwise the name must start with the text.
-                                    if (inter)
+                                    // The shared context is used by one thread at a time: the
+                                    // dispatcher callbacks take the same lock around their refresh.
+                                    lock (dmc)
                                     {
-                                        // Поиск по внутренним наименованиям клиента
-                                        result = (from c in (from c in dmc.Clients where c.IsVisible == true select c)
-                                                  where (c.ClientName.ToLower().IndexOf(searchString) >= 0
-                                                        || (SqlFunctions.StringConvert((double?)c.ClientNum).Contains(searchString) && c.ClientNum != 0))
+                                        // Internal search matches the text anywhere in the name or in
+                                        // the client number as text, skipping clients numbered 0;
+                                        // otherwise the name must start with the text.
+                                        if (inter)
+                                        {
+                                            // Поиск по внутренним наименованиям клиента
+                                            result = (from c in (from c in dmc.Clients where c.IsVisible == true select c)
+                                                      where (c.ClientName.ToLower().IndexOf(searchString) >= 0
+                                                            || (SqlFunctions.StringConvert((double?)c.ClientNum).Contains(searchString) && c.ClientNum != 0))
+                                                                && !(c.ClientNum >= startID && c.ClientNum <= endID)
+                                                      orderby c.ClientName ascending
+                                                      select c).Skip(position).Take(this.DisplayClientCount).ToList();
+                                        }
+                                        else
+                                        {
+                                            // Поиск по начальным буквам клиента
+                                            result = (from c in (from c in dmc.Clients where c.IsVisible == true select c)
+                                                      where c.ClientName.ToLower().IndexOf(searchString) == 0
                                                             && !(c.ClientNum >= startID && c.ClientNum <= endID)
-                                                  orderby c.ClientName ascending
-                                                  select c).Skip(position).Take(this.DisplayClientCount).ToList();
-                                    }
-                                    else
-                                    {
-                                        // Поиск по начальным буквам клиента
-                                        result = (from c in (from c in dmc.Clients where c.IsVisible == true select c)
-                                                  where c.ClientName.ToLower().IndexOf(searchString) == 0
-                                                        && !(c.ClientNum >= startID && c.ClientNum <= endID)
-                                                  orderby c.ClientName ascending
-                                                  select c).Skip(position).Take(this.DisplayClientCount).ToList();
+                                                      orderby c.ClientName ascending
+                                                      select c).Skip(position).Take(this.DisplayClientCount).ToList();
+                                        }
                                     }
 
                                     // An empty page ends the search; a DisplayClientCount of 0
@@ -284,9 +292,9 @@ namespace DeliveryMaster.DataModel
                                                 }
                                             }
 
-                                            // Taken around the refresh so the background query and
-                                            // this refresh do not use the context at the same
-                                            // moment while the flag is honoured.
+                                            // Taken around the refresh, with the context's lock, so
+                                            // the background query and this refresh do not use the
+                                            // context at the same moment.
                                             _lock = true;
 
                                             try
@@ -294,7 +302,10 @@ namespace DeliveryMaster.DataModel
                                                 // A failed refresh is ignored and the client is
                                                 // still added with whatever values the context
                                                 // already held.
-                                                this.ModelContainer.Refresh(RefreshMode.StoreWins, c);
+                                                lock (dmc)
+                                                {
+                                                    this.ModelContainer.Refresh(RefreshMode.StoreWins, c);
+                                                }
                                             }
                                             catch
                                             {
@@ -308,11 +319,9 @@ namespace DeliveryMaster.DataModel
                                         });
                                     }));
 
-                                    // With DisplayClientCount 20, position goes from 0 to 20 and
-                                    // the loop condition compares it against 20 to decide whether
-                                    // to run again.
+                                    // The next page follows; the empty page above ends the loop.
                                     position += this.DisplayClientCount;
-                                } while (position != this.DisplayClientCount);
+                                } while (true);
                             }
                             catch (Exception ex)
                             {
@@ -367,163 +376,168 @@ namespace DeliveryMaster.DataModel
             }
             else if (this.CompareTypes<T, Order>() && lowerBound.GetType() == typeof(int))
             {
-                // Set while orders are queried and refreshed, and cleared just before returning.
+                // Set while orders are queried and refreshed, and cleared when the call ends, also
+                // when a query throws.
                 ModelContainerHelper.Locked = true;
-
-                List<Order> result = null;
-
-                // Date and branch filter: orders sent between StartDate and EndDate inclusive,
-                // newest first.
-                if (additionalFilter is CommonFilterConditions)
+                try
                 {
-                    CommonFilterConditions cfc = (CommonFilterConditions)additionalFilter;
+                    List<Order> result = null;
 
-                    DateTime lowerDate = cfc.StartDate;
-                    DateTime upperDate = cfc.EndDate;
-                    bool allBranches = cfc.AllBranches;
-                    int branchID = cfc.CurrentBranchID;
-
-                    // Unless all branches are wanted, an order passes if it has branch 0, belongs
-                    // to the current branch, is marked ShowAlways, or is resent with at least one
-                    // call delivery to branch 0.
-                    IQueryable<Order> orders = (from    o in (from o in this.ModelContainer.Orders orderby o.Sent descending select o)
-                                                where   o.Sent >= lowerDate && o.Sent <= upperDate
-                                                        && ((allBranches == true) || ((allBranches == false) && 
-                                                            ((o.BranchID == 0) || 
-                                                             ((o.BranchID == branchID) || 
-                                                              (o.ShowAlways == true) || 
-                                                              (o.IsResent == true && o.CallDeliveries.Count>0 && o.CallDeliveries.Where(cd => cd.ToBranch == 0).Count() > 0) ) ) ) )
-                                                select o);
-
-                    // Counted before paging, so GetLastQueryCount reports the full match total for
-                    // the pager.
-                    this.lastQueryCount = orders.Count();
-
-                    result = orders.Skip((int)lowerBound).Take((int)upperBound).ToList<Order>();
-                }
-                else if (additionalFilter is OrderFilterConditions2)
-                {
-                    int lowerBoundInt;
-
-                    // Text search: trimmed text that parses as an integer is treated as an order
-                    // number, anything else as a name.
-                    string lbnd = ((OrderFilterConditions2)additionalFilter).SearchText.Trim();
-
-                    if (int.TryParse(lbnd, out lowerBoundInt))
+                    // Date and branch filter: orders sent between StartDate and EndDate inclusive,
+                    // newest first.
+                    if (additionalFilter is CommonFilterConditions)
                     {
-                        if (((OrderFilterConditions2)additionalFilter).InnerSearch)
+                        CommonFilterConditions cfc = (CommonFilterConditions)additionalFilter;
+
+                        DateTime lowerDate = cfc.StartDate;
+                        DateTime upperDate = cfc.EndDate;
+                        bool allBranches = cfc.AllBranches;
+                        int branchID = cfc.CurrentBranchID;
+
+                        // Unless all branches are wanted, an order passes if it has branch 0, belongs
+                        // to the current branch, is marked ShowAlways, or is resent with at least one
+                        // call delivery to branch 0.
+                        IQueryable<Order> orders = (from    o in (from o in this.ModelContainer.Orders orderby o.Sent descending select o)
+                                                    where   o.Sent >= lowerDate && o.Sent <= upperDate
+                                                            && ((allBranches == true) || ((allBranches == false) && 
+                                                                ((o.BranchID == 0) || 
+                                                                 ((o.BranchID == branchID) || 
+                                                                  (o.ShowAlways == true) || 
+                                                                  (o.IsResent == true && o.CallDeliveries.Count>0 && o.CallDeliveries.Where(cd => cd.ToBranch == 0).Count() > 0) ) ) ) )
+                                                    select o);
+
+                        // Counted before paging, so GetLastQueryCount reports the full match total for
+                        // the pager.
+                        this.lastQueryCount = orders.Count();
+
+                        result = orders.Skip((int)lowerBound).Take((int)upperBound).ToList<Order>();
+                    }
+                    else if (additionalFilter is OrderFilterConditions2)
+                    {
+                        int lowerBoundInt;
+
+                        // Text search: trimmed text that parses as an integer is treated as an order
+                        // number, anything else as a name.
+                        string lbnd = ((OrderFilterConditions2)additionalFilter).SearchText.Trim();
+
+                        if (int.TryParse(lbnd, out lowerBoundInt))
                         {
-                            // Inner numeric search matches the digits anywhere in the ID rendered
-                            // as text or in AlternateID, so "12" also finds order 312.
-                            IQueryable<Order> orders = (from o in (from o in this.ModelContainer.Orders orderby o.Sent descending select o)
-                                                        where (SqlFunctions.StringConvert((double?)o.ID).IndexOf(lbnd) != -1 || o.AlternateID.IndexOf(lbnd) != -1)
-                                                        select o);
+                            if (((OrderFilterConditions2)additionalFilter).InnerSearch)
+                            {
+                                // Inner numeric search matches the digits anywhere in the ID rendered
+                                // as text or in AlternateID, so "12" also finds order 312.
+                                IQueryable<Order> orders = (from o in (from o in this.ModelContainer.Orders orderby o.Sent descending select o)
+                                                            where (SqlFunctions.StringConvert((double?)o.ID).IndexOf(lbnd) != -1 || o.AlternateID.IndexOf(lbnd) != -1)
+                                                            select o);
 
-                            this.lastQueryCount = orders.Count();
+                                this.lastQueryCount = orders.Count();
 
-                            result = orders.Skip((int)lowerBound).Take((int)upperBound).ToList<Order>();
+                                result = orders.Skip((int)lowerBound).Take((int)upperBound).ToList<Order>();
+                            }
+                            else
+                            {
+                                // Exact numeric search: the order ID must equal the number or
+                                // AlternateID must equal the text.
+                                IQueryable<Order> orders = (from o in (from o in this.ModelContainer.Orders orderby o.Sent descending select o)
+                                                            where   (lowerBoundInt == o.ID || o.AlternateID == lbnd)
+                                                            select o);
+
+                                this.lastQueryCount = orders.Count();
+
+                                result = orders.Skip((int)lowerBound).Take((int)upperBound).ToList<Order>();
+                            }
                         }
                         else
                         {
-                            // Exact numeric search: the order ID must equal the number or
-                            // AlternateID must equal the text.
-                            IQueryable<Order> orders = (from o in (from o in this.ModelContainer.Orders orderby o.Sent descending select o)
-                                                        where   (lowerBoundInt == o.ID || o.AlternateID == lbnd)
-                                                        select o);
+                            string lowerBoundStr = lbnd;
 
-                            this.lastQueryCount = orders.Count();
+                            if (((OrderFilterConditions2)additionalFilter).InnerSearch)
+                            {
+                                // Name search looks at the architect and customer client names,
+                                // falling back to the Owner and Payment fields of OrderData when no
+                                // architect or customer is linked; inner search matches a substring,
+                                // otherwise the whole value must be equal.
+                                IQueryable<Order> orders = (from o in (from o in this.ModelContainer.Orders orderby o.Sent descending select o)
+                                                            where   ((o.ArchitectID.HasValue && o.Architect.ClientName.IndexOf(lowerBoundStr) != -1) ||
+                                                                    (o.CustomerID.HasValue && o.Customer.ClientName.IndexOf(lowerBoundStr) != -1) ||
+                                                                    (!o.CustomerID.HasValue && o.OrderData.Payment.IndexOf(lowerBoundStr) != -1) ||
+                                                                    (!o.ArchitectID.HasValue && o.OrderData.Owner.IndexOf(lowerBoundStr) != -1))
+                                                            select o);
 
-                            result = orders.Skip((int)lowerBound).Take((int)upperBound).ToList<Order>();
+                                this.lastQueryCount = orders.Count();
+
+                                result = orders.Skip((int)lowerBound).Take((int)upperBound).ToList<Order>();
+                            }
+                            else
+                            {
+                                IQueryable<Order> orders = (from o in (from o in this.ModelContainer.Orders orderby o.Sent descending select o)
+                                                            where   ((o.ArchitectID.HasValue && o.Architect.ClientName == lowerBoundStr) ||
+                                                                    (o.CustomerID.HasValue && o.Customer.ClientName == lowerBoundStr) ||
+                                                                    (!o.CustomerID.HasValue && o.OrderData.Payment == lowerBoundStr) ||
+                                                                    (!o.ArchitectID.HasValue && o.OrderData.Owner == lowerBoundStr))
+                                                            select o);
+
+                                this.lastQueryCount = orders.Count();
+
+                                result = orders.Skip((int)lowerBound).Take((int)upperBound).ToList<Order>();
+                            }
                         }
                     }
-                    else
+
+                    // Tracks whether the full refresh below ran, so the plain refresh is not applied
+                    // twice.
+                    bool done = false;
+
+                    // Обновление объектов выбранного диапазона в контексте данных пользователя
+                    if (result != null && additionalFilter != null && !((CommonFilterConditionsBase)additionalFilter).OnScroll)
                     {
-                        string lowerBoundStr = lbnd;
+                        // Skipped while scrolling; otherwise each order's call deliveries are loaded
+                        // by OrderID, attached, refreshed and linked to the order if missing, with any
+                        // failure for one delivery ignored.
+                        result.ForEach(c => {
+                                               List<CallDelivery> cd = (from c1 in this.ModelContainer.CallDeliveries where c1.OrderID == c.ID select c1).ToList<CallDelivery>();
 
-                        if (((OrderFilterConditions2)additionalFilter).InnerSearch)
-                        {
-                            // Name search looks at the architect and customer client names,
-                            // falling back to the Owner and Payment fields of OrderData when no
-                            // architect or customer is linked; inner search matches a substring,
-                            // otherwise the whole value must be equal.
-                            IQueryable<Order> orders = (from o in (from o in this.ModelContainer.Orders orderby o.Sent descending select o)
-                                                        where   ((o.ArchitectID.HasValue && o.Architect.ClientName.IndexOf(lowerBoundStr) != -1) ||
-                                                                (o.CustomerID.HasValue && o.Customer.ClientName.IndexOf(lowerBoundStr) != -1) ||
-                                                                (!o.CustomerID.HasValue && o.OrderData.Payment.IndexOf(lowerBoundStr) != -1) ||
-                                                                (!o.ArchitectID.HasValue && o.OrderData.Owner.IndexOf(lowerBoundStr) != -1))
-                                                        select o);
-
-                            this.lastQueryCount = orders.Count();
-
-                            result = orders.Skip((int)lowerBound).Take((int)upperBound).ToList<Order>();
-                        }
-                        else
-                        {
-                            IQueryable<Order> orders = (from o in (from o in this.ModelContainer.Orders orderby o.Sent descending select o)
-                                                        where   ((o.ArchitectID.HasValue && o.Architect.ClientName == lowerBoundStr) ||
-                                                                (o.CustomerID.HasValue && o.Customer.ClientName == lowerBoundStr) ||
-                                                                (!o.CustomerID.HasValue && o.OrderData.Payment == lowerBoundStr) ||
-                                                                (!o.ArchitectID.HasValue && o.OrderData.Owner == lowerBoundStr))
-                                                        select o);
-
-                            this.lastQueryCount = orders.Count();
-
-                            result = orders.Skip((int)lowerBound).Take((int)upperBound).ToList<Order>();
-                        }
-                    }
-                }
-
-                // Tracks whether the full refresh below ran, so the plain refresh is not applied
-                // twice.
-                bool done = false;
-
-                // Обновление объектов выбранного диапазона в контексте данных пользователя
-                if (result != null && additionalFilter != null && !((CommonFilterConditionsBase)additionalFilter).OnScroll)
-                {
-                    // Skipped while scrolling; otherwise each order's call deliveries are loaded
-                    // by OrderID, attached, refreshed and linked to the order if missing, with any
-                    // failure for one delivery ignored.
-                    result.ForEach(c => {
-                                           List<CallDelivery> cd = (from c1 in this.ModelContainer.CallDeliveries where c1.OrderID == c.ID select c1).ToList<CallDelivery>();
-
-                                           if (cd != null)
-                                           {
-                                               cd.ForEach(cd1 => 
-                                                              {
-                                                                  try
+                                               if (cd != null)
+                                               {
+                                                   cd.ForEach(cd1 => 
                                                                   {
-                                                                      this.ModelContainer.Attach(cd1);
-                                                                      this.ModelContainer.Refresh(RefreshMode.StoreWins, cd1);
-
-                                                                      // Guards against adding the same delivery twice to
-                                                                      // the order's collection.
-                                                                      if (!c.CallDeliveries.Contains(cd1))
+                                                                      try
                                                                       {
-                                                                          c.CallDeliveries.Add(cd1);
+                                                                          this.ModelContainer.Attach(cd1);
+                                                                          this.ModelContainer.Refresh(RefreshMode.StoreWins, cd1);
+
+                                                                          // Guards against adding the same delivery twice to
+                                                                          // the order's collection.
+                                                                          if (!c.CallDeliveries.Contains(cd1))
+                                                                          {
+                                                                              c.CallDeliveries.Add(cd1);
+                                                                          }
                                                                       }
-                                                                  }
-                                                                  catch { }
-                                                              });
-                                           }
+                                                                      catch { }
+                                                                  });
+                                               }
 
-                                           // The order itself is refreshed after its deliveries,
-                                           // so its own fields also come from the store.
-                                           this.ModelContainer.Refresh(RefreshMode.StoreWins, c);
-                                       });
+                                               // The order itself is refreshed after its deliveries,
+                                               // so its own fields also come from the store.
+                                               this.ModelContainer.Refresh(RefreshMode.StoreWins, c);
+                                           });
 
-                    done = true;
+                        done = true;
+                    }
+
+                    // On scroll the orders are still reloaded from the store, but their call
+                    // deliveries are not.
+                    if (!done && result != null)
+                    {
+                        result.ForEach(c => this.ModelContainer.Refresh(RefreshMode.StoreWins, c));
+                    }
+
+                    return result as IEnumerable<T>;
                 }
-
-                // On scroll the orders are still reloaded from the store, but their call
-                // deliveries are not.
-                if (!done && result != null)
+                finally
                 {
-                    result.ForEach(c => this.ModelContainer.Refresh(RefreshMode.StoreWins, c));
+                    ModelContainerHelper.Locked = false;
                 }
-
-                ModelContainerHelper.Locked = false;
-
-                return result as IEnumerable<T>;
             }
             else if (this.CompareTypes<T, WayBill>() && lowerBound.GetType() == typeof(int))
             {
@@ -591,12 +605,13 @@ namespace DeliveryMaster.DataModel
 
         /// <summary>
         /// Reloads every tracked entity that has a key, in any of the four states, with store
-        /// values winning, discarding all unsaved local edits in the shared context.
+        /// values winning, discarding all unsaved local edits in the shared context; added
+        /// entities, whose keys are still temporary, are not in the store and are left as they are.
         /// </summary>
         protected void RefreshAll()
         {
             IEnumerable<object> refreshableObjects = (from entry in this.ModelContainer.ObjectStateManager.GetObjectStateEntries(EntityState.Added | EntityState.Deleted | EntityState.Modified | EntityState.Unchanged)
-                                                      where entry.EntityKey != null
+                                                      where entry.EntityKey != null && !entry.EntityKey.IsTemporary
                                                       select entry.Entity);
 
             // All the collected entities are refreshed in one Refresh call against the store.

@@ -1,7 +1,8 @@
 /*
  * Keeps one entity model container for the whole process, built lazily by the Instance property.
  * The container uses the connection assigned to Connection beforehand, or its own default
- * connection if none was set. Its connection is watched, and a broken state triggers a reopen.
+ * connection if none was set. Its connection is watched, and a broken state triggers a close and
+ * a reopen.
  * SafeSaveChanges serializes saves through a flag, waiting about three seconds at most for a
  * running save before saving anyway, and clears Locked afterwards. ILogentryListener and LogEntry
  * describe how change information is handed to an application listener.
@@ -71,10 +72,13 @@ namespace DeliveryMaster.DataModel
             get
             {
                 // The container is created on first access, so Connection must already hold the
-                // intended connection at that point.
-                if (instance == null)
+                // intended connection at that point; threads that come at once get the same one.
+                lock (instanceLock)
                 {
-                    instance = new ModelContainerHelper();
+                    if (instance == null)
+                    {
+                        instance = new ModelContainerHelper();
+                    }
                 }
                 return instance;
             }
@@ -109,6 +113,7 @@ namespace DeliveryMaster.DataModel
             // Only the Broken state triggers a reopen; a plain Closed state is left alone.
             if (e.CurrentState == System.Data.ConnectionState.Broken)
 			{
+				this.modelContainer.Connection.Close();
 				this.modelContainer.Connection.Open();
 			}
         }
@@ -129,6 +134,7 @@ namespace DeliveryMaster.DataModel
         /// Singleton instance.
         /// </summary>
         private static ModelContainerHelper instance;
+        private static readonly object instanceLock = new object();
         /// <summary>
         /// Prevent multiple calls to SaveChanges().
         /// </summary>

@@ -50,7 +50,7 @@ namespace DeliveryMaster
                     // Теперь выборка будет производится только из тех клиентов, ID которых соответствует неизвестному нам, но указанному в конфиге для данной подразделении, диапазону
                     String[] range = Properties.Settings.Default.Range.Split(new char[]{'-'}, StringSplitOptions.RemoveEmptyEntries);
                     startID = Convert.ToInt32(range[0].Trim());
-                    endID = Convert.ToInt32(range[1].Trim());
+                    endID = Convert.ToInt32(range[range.Length - 1].Trim());
                 }
                 Client c = modelContainer.Clients.Where(c1 => c1.ClientName == clientName && !(c1.ClientNum >= startID && c1.ClientNum <= endID && c1.IsVisible == true)).FirstOrDefault();
                 return c;
