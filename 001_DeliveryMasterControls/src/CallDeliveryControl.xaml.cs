@@ -409,22 +409,22 @@ namespace DeliveryMaster.Controls
       if (_onApply)
         return;
       _onApply = true;
-      try
+      Dispatcher.BeginInvoke((Action)(() =>
       {
-        Dispatcher.BeginInvoke((Action)(() =>
+        try
         {
           DataProvider.Save();
-        }));
-      }
-      catch
-      {
-        throw;
-      }
-      finally
-      {
-        _onApply = false;
-        EnableButtons(false);
-      }
+        }
+        catch
+        {
+          throw;
+        }
+        finally
+        {
+          _onApply = false;
+          EnableButtons(false);
+        }
+      }));
     }
 
     /// <summary>
@@ -516,7 +516,7 @@ namespace DeliveryMaster.Controls
                          (cd.WayBill.Courier.CourierName.IndexOf(courierFilterTextBox.Text.Trim(), StringComparison.InvariantCultureIgnoreCase) >= 0
                            || courierFilterTextBox.Text.Trim().Length == 0))
                          ||
-                        (cd.WayBill == null && courierFilterTextBox.Text.Trim().Length == 0)
+                        ((cd.WayBill == null || cd.WayBill.Courier == null) && courierFilterTextBox.Text.Trim().Length == 0)
                        )
                        &&
                        (cd.State != showBeingExecutedCheckBox.IsChecked ||

@@ -96,8 +96,10 @@ namespace DeliveryMaster.Controls
                     streamWriter.Close();
                 }
                 
-                // The process is started without waiting for it.
-                Process chromeProcess = System.Diagnostics.Process.Start(foundChromePath, " /new-window --kiosk-printing  \"file:///" + path + "\"");
+                // The process is started without waiting for it; only its handle is released.
+                using (Process chromeProcess = System.Diagnostics.Process.Start(foundChromePath, " /new-window --kiosk-printing  \"file:///" + path + "\""))
+                {
+                }
             }
         }
     }

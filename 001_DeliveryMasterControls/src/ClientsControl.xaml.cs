@@ -124,12 +124,15 @@ namespace DeliveryMaster.Controls
 
         void clientInfoTabItem_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
-            (e.NewValue as Client).PropertyChanged += (s, ea) => 
-            { 
-                applyButton.IsEnabled = resetButton.IsEnabled = true;
-                DataProvider.Save();
-                DisableButtons();
-            };
+            if (e.NewValue is Client)
+            {
+                (e.NewValue as Client).PropertyChanged += (s, ea) => 
+                { 
+                    applyButton.IsEnabled = resetButton.IsEnabled = true;
+                    DataProvider.Save();
+                    DisableButtons();
+                };
+            }
             if (applyButton.IsEnabled)
             {
                 switch (MessageBox.Show(LocalizationHelper.Instance["NotSavedChangesMessageText"], LocalizationHelper.Instance["Confirmation"], MessageBoxButton.YesNo, MessageBoxImage.Question))
@@ -457,7 +460,7 @@ namespace DeliveryMaster.Controls
         {
             if (e.Key == Key.Return)
             {
-                tabStepElements[tabStepElements.IndexOf(sender as FrameworkElement) + 1].Focus();
+                tabStepElements[(tabStepElements.IndexOf(sender as FrameworkElement) + 1) % tabStepElements.Count].Focus();
             }
         }
 

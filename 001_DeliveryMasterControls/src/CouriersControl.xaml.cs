@@ -76,12 +76,15 @@ namespace DeliveryMaster.Controls
 
         void courierInfoTabItem_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
-            (e.NewValue as Courier).PropertyChanged += (s, ea) =>
+            if (e.NewValue is Courier)
             {
-                loginTextBox.Background = null;
-                applyButton.IsEnabled = resetButton.IsEnabled = true;
-                applyButton2.IsEnabled = resetButton2.IsEnabled = true;
-            };
+                (e.NewValue as Courier).PropertyChanged += (s, ea) =>
+                {
+                    loginTextBox.Background = null;
+                    applyButton.IsEnabled = resetButton.IsEnabled = true;
+                    applyButton2.IsEnabled = resetButton2.IsEnabled = true;
+                };
+            }
 
             if (applyButton.IsEnabled == true)
             {
@@ -168,13 +171,13 @@ namespace DeliveryMaster.Controls
                     if (courierTreeView.SelectedItem != null && courierTreeView.SelectedItem.GetType() == typeof(Courier))
                     {
                         DataProvider.AddTo<Courier, Car>(courierTreeView.SelectedItem as Courier, null);
+                        carInfoTabItem.Visibility = System.Windows.Visibility.Visible;
+                        carInfoTabItem.DataContext = (courierTreeView.SelectedItem as Courier).Cars.Last();
+                        carInfoTabItem.IsSelected = true;
+                        carInfoTabItemContainer.IsEnabled = true;
+                        UpdateListHighlighting();
+                        tabStepElements[2].Focus();
                     }
-                    carInfoTabItem.Visibility = System.Windows.Visibility.Visible;
-                    carInfoTabItem.DataContext = (courierTreeView.SelectedItem as Courier).Cars.Last();
-                    carInfoTabItem.IsSelected = true;
-                    carInfoTabItemContainer.IsEnabled = true;
-                    UpdateListHighlighting();
-                    tabStepElements[2].Focus();
                     break;
             }
             if (Added != null)
@@ -308,7 +311,7 @@ namespace DeliveryMaster.Controls
         private void TabStepElement_KeyDown(object sender, KeyEventArgs e)
         {
             if (e.Key == Key.Return)
-                    tabStepElements[tabStepElements.IndexOf(sender as FrameworkElement) + 1].Focus();
+                    tabStepElements[(tabStepElements.IndexOf(sender as FrameworkElement) + 1) % tabStepElements.Count].Focus();
         }
 
         private Boolean searchTextBox_PerformSearch(object o, PerformSearchEventArgs e)

@@ -36,8 +36,11 @@ namespace DeliveryMaster.Controls
                     int hours = 0;
                     int minutes = 0;
 
-                    Int32.TryParse(parts[0], out hours);
-                    Int32.TryParse(parts[1], out minutes);
+                    if (!Int32.TryParse(parts[0], out hours) || !Int32.TryParse(parts[1], out minutes)
+                        || hours < 0 || hours > 23 || minutes < 0 || minutes > 59)
+                    {
+                        throw new Exception("Wrong time format!");
+                    }
 
                     DateTime validTill = ((parameter as FrameworkElement).DataContext as CallDelivery).ValidTill.Value.Date;
 

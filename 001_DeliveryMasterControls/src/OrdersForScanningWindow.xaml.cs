@@ -64,9 +64,11 @@ namespace DeliveryMaster.Controls
                 {
                     // Any failure to open or write the file is shown in a message box instead of
                     // being thrown. The writer uses the default UTF-8 encoding.
-                    StreamWriter stream = new StreamWriter(fileName);
-                    stream.Write(Html);
-                    stream.Close();
+                    using (StreamWriter stream = new StreamWriter(fileName))
+                    {
+                        stream.Write(Html);
+                        stream.Close();
+                    }
                 }
                 catch
                 {

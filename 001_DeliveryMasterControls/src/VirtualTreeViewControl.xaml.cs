@@ -229,7 +229,7 @@ namespace DeliveryMaster.Controls
 
         private void virtualTreeView_KeyDown(object sender, System.Windows.Input.KeyEventArgs e)
         {          
-            if(e.Key == Key.Down &&
+            if(e.Key == Key.Down && LastItemIndex >= 0 &&
                 this.virtualTreeView.SelectedItem == this.virtualTreeView.Items[LastItemIndex])
             {
                 e.Handled = true;
@@ -237,7 +237,7 @@ namespace DeliveryMaster.Controls
                 this.RepopulateTreeView();
                 this.SelectIndexedItem(LastItemIndex);
             }
-            else if (e.Key == Key.Up &&
+            else if (e.Key == Key.Up && this.virtualTreeView.Items.Count > 0 &&
                 this.virtualTreeView.SelectedItem == this.virtualTreeView.Items[0])
             {
                 e.Handled = true;
@@ -332,7 +332,10 @@ namespace DeliveryMaster.Controls
                 if (selectIndex != -1 && tvi.IsExpanded)
                 {
                     TreeViewItem jumpTo = this.ItemContainerGenerator.ContainerFromIndex(selectIndex) as TreeViewItem;
-                    jumpTo.IsExpanded = true;
+                    if (jumpTo != null)
+                    {
+                        jumpTo.IsExpanded = true;
+                    }
                 }
             }
         }

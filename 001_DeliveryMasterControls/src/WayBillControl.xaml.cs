@@ -587,7 +587,10 @@ namespace DeliveryMaster.Controls
             this.onApply = true;
             this.callDeliveryDataGrid.CommitEdit(DataGridEditingUnit.Row, true);
             this.callDeliveryDataGrid.SelectedIndex = 0;
-            this.callDeliveryDataGrid.CurrentCell = this.callDeliveryDataGrid.SelectedCells[0];
+            if (this.callDeliveryDataGrid.SelectedCells.Count > 0)
+            {
+                this.callDeliveryDataGrid.CurrentCell = this.callDeliveryDataGrid.SelectedCells[0];
+            }
 
             DataProvider.Save();
             WayBill cwb = wayBillTreeView.SelectedItem as WayBill;
