@@ -5,8 +5,8 @@
  * Subclasses supply the add, get, delete and count members, while this base owns the context, the
  * save and cancel helpers and the events. Client search runs on its own thread and hands each page
  * to a WPF dispatcher, which fills an observable collection that is returned before it is filled.
- * A private flag coordinates that thread with the dispatcher-side refreshes, and order queries
- * record their unpaged total for later reading.
+ * A private flag and a lock on the context coordinate that thread with the dispatcher-side
+ * refreshes, and order queries record their unpaged total for later reading.
  */
 namespace DeliveryMaster.DataModel
 {

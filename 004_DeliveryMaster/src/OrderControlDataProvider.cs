@@ -47,7 +47,7 @@ namespace DeliveryMaster
                     maxID += 1;
                 }
                 ObservableCollection<Order> orders = GetObservableCollection<Order>(filteredOrders);
-                SqlConnection conn = new SqlConnection(ModelContainerManager.GetConnectionString());
+                using (SqlConnection conn = new SqlConnection(ModelContainerManager.GetConnectionString()))
                 {
                     conn.Open();
                     SqlCommand cmdSetIdentityInsert = new SqlCommand("SET IDENTITY_INSERT Orders ON", conn);
@@ -182,131 +182,137 @@ namespace DeliveryMaster
             if (CompareTypes<T, Order>())
             {
                 ModelContainerHelper.Locked = true;
-                ObservableCollection<Order> orders = null;
-                filteredOrders.Clear();
-                if (lowerBound.GetType() == typeof(CommonFilterConditions))
+                try
                 {
-                    CommonFilterConditions cond = (CommonFilterConditions)lowerBound;
-                    DateTime lowerDate = cond.StartDate;
-                    DateTime upperDate = cond.EndDate;
-                    bool allBranches = cond.AllBranches;
-                    int branchID = cond.CurrentBranchID;
-                    if (!string.IsNullOrEmpty(cond.UserCommentsFilter))
+                    ObservableCollection<Order> orders = null;
+                    filteredOrders.Clear();
+                    if (lowerBound.GetType() == typeof(CommonFilterConditions))
                     {
-                        List<Order> ordersForScanning = new List<Order>();
-                        string txt = cond.UserCommentsFilter;
-                        ModelContainer.Orders.OrderBy(o => o.ID).Where(o => o.Sent >= lowerDate && o.Sent <= upperDate && (o.CustomerID != null && o.Customer.Comments.IndexOf(txt) != -1 || o.AlternateID != "") && ((allBranches == true || ((allBranches == false && o.BranchID == 0) || o.BranchID == branchID || o.ShowAlways == true || (o.IsResent == true && o.CallDeliveries.Count() > 0 && o.CallDeliveries.Where(cd => cd.ToBranch == 0).Count() > 0)))))
-                            .ToList().ForEach(oo => { ordersForScanning.Add(oo); });
-                        ModelContainerHelper.Locked = false;
-                        return ordersForScanning as IEnumerable<T>;
-                    } 
-                    ModelContainer.Orders.OrderBy(o => o.ID)
-                    .Where(o => (o.Sent >= lowerDate)
-                            && (o.Sent <= upperDate)
-                            && ((allBranches == true || ((allBranches == false && o.BranchID == 0) || o.BranchID == branchID || o.ShowAlways == true || (o.IsResent == true && o.CallDeliveries.Count() > 0 && o.CallDeliveries.Where(cd => cd.ToBranch == 0).Count() > 0)))))
-                        .ToList()
-                            .ForEach(oo => { filteredOrders.Add(oo); });
-                    FilteredOrders = filteredOrders;
-                    orders = GetObservableCollection<Order>(filteredOrders);
-                    if (orders != null)
-                    {
-                        orders.ToList().ForEach(oo => { ObservableCollection<CallDelivery> cds = GetObservableCollection<CallDelivery>(oo.CallDeliveries); if (cds != null) {cds.Clear();} });
-                        orders.Clear();
-                        filteredOrders.ForEach(o => 
-                                {
-                                    orders.Add(o); 
-                                    foreach (CallDelivery cd in ModelContainer.CallDeliveries.Where(cd => cd.OrderID == o.ID))
+                        CommonFilterConditions cond = (CommonFilterConditions)lowerBound;
+                        DateTime lowerDate = cond.StartDate;
+                        DateTime upperDate = cond.EndDate;
+                        bool allBranches = cond.AllBranches;
+                        int branchID = cond.CurrentBranchID;
+                        if (!string.IsNullOrEmpty(cond.UserCommentsFilter))
+                        {
+                            List<Order> ordersForScanning = new List<Order>();
+                            string txt = cond.UserCommentsFilter;
+                            ModelContainer.Orders.OrderBy(o => o.ID).Where(o => o.Sent >= lowerDate && o.Sent <= upperDate && (o.CustomerID != null && o.Customer.Comments.IndexOf(txt) != -1 || o.AlternateID != "") && ((allBranches == true || ((allBranches == false && o.BranchID == 0) || o.BranchID == branchID || o.ShowAlways == true || (o.IsResent == true && o.CallDeliveries.Count() > 0 && o.CallDeliveries.Where(cd => cd.ToBranch == 0).Count() > 0)))))
+                                .ToList().ForEach(oo => { ordersForScanning.Add(oo); });
+                            ModelContainerHelper.Locked = false;
+                            return ordersForScanning as IEnumerable<T>;
+                        } 
+                        ModelContainer.Orders.OrderBy(o => o.ID)
+                        .Where(o => (o.Sent >= lowerDate)
+                                && (o.Sent <= upperDate)
+                                && ((allBranches == true || ((allBranches == false && o.BranchID == 0) || o.BranchID == branchID || o.ShowAlways == true || (o.IsResent == true && o.CallDeliveries.Count() > 0 && o.CallDeliveries.Where(cd => cd.ToBranch == 0).Count() > 0)))))
+                            .ToList()
+                                .ForEach(oo => { filteredOrders.Add(oo); });
+                        FilteredOrders = filteredOrders;
+                        orders = GetObservableCollection<Order>(filteredOrders);
+                        if (orders != null)
+                        {
+                            orders.ToList().ForEach(oo => { ObservableCollection<CallDelivery> cds = GetObservableCollection<CallDelivery>(oo.CallDeliveries); if (cds != null) {cds.Clear();} });
+                            orders.Clear();
+                            filteredOrders.ForEach(o => 
                                     {
-                                        try
+                                        orders.Add(o); 
+                                        foreach (CallDelivery cd in ModelContainer.CallDeliveries.Where(cd => cd.OrderID == o.ID))
                                         {
-                                            ModelContainer.Attach(cd);
-                                            if (!o.CallDeliveries.Contains(cd))
+                                            try
                                             {
-                                                o.CallDeliveries.Add(cd);
+                                                ModelContainer.Attach(cd);
+                                                if (!o.CallDeliveries.Contains(cd))
+                                                {
+                                                    o.CallDeliveries.Add(cd);
+                                                }
+                                            } 
+                                            catch 
+                                            { 
                                             }
-                                        } 
-                                        catch 
-                                        { 
                                         }
-                                    }
-                                    ModelContainer.Refresh(RefreshMode.StoreWins, o.CallDeliveries); 
-                                });
+                                        ModelContainer.Refresh(RefreshMode.StoreWins, o.CallDeliveries); 
+                                    });
+                        }
                     }
-                }
-                else if (lowerBound.GetType() == typeof(string))
-                {
-                    int lowerBoundInt = 0;
-                    String lowerBoundStr = lowerBound.ToString().Trim();
-                    if (int.TryParse(lowerBoundStr, out lowerBoundInt))
+                    else if (lowerBound.GetType() == typeof(string))
                     {
-                        if ((bool)upperBound)
+                        int lowerBoundInt = 0;
+                        String lowerBoundStr = lowerBound.ToString().Trim();
+                        if (int.TryParse(lowerBoundStr, out lowerBoundInt))
+                        {
+                            if ((bool)upperBound)
+                            {
+                                ModelContainer.Orders.OrderBy(o => o.ID)
+                                    .Where(o => (SqlFunctions.StringConvert((double)o.ID).IndexOf((string)lowerBound) != -1) || 
+                                            (o.AlternateID.IndexOf((string)lowerBound) != -1))
+                                    .Take(500)
+                                    .ToList()
+                                    .ForEach(oo => { filteredOrders.Add(oo); });
+                            
+                            }
+                            else 
+                            {
+                                ModelContainer.Orders.OrderBy(o => o.ID)
+                                    .Where(o => (lowerBoundInt == o.ID) || (o.AlternateID == (string)lowerBound))
+                                        .ToList()
+                                            .ForEach(oo => { filteredOrders.Add(oo); });
+                            }
+                        } 
+                        else if ((bool)upperBound)
                         {
                             ModelContainer.Orders.OrderBy(o => o.ID)
-                                .Where(o => (SqlFunctions.StringConvert((double)o.ID).IndexOf((string)lowerBound) != -1) || 
-                                        (o.AlternateID.IndexOf((string)lowerBound) != -1))
-                                .Take(500)
-                                .ToList()
-                                .ForEach(oo => { filteredOrders.Add(oo); });
-                            
+                                .Where(o => ((o.ArchitectID != null && o.Architect.ClientName.IndexOf(lowerBoundStr) != -1) || 
+                                             (o.CustomerID != null && o.Customer.ClientName.IndexOf(lowerBoundStr) != -1) ||
+                                             (o.CustomerID == null && o.OrderData.Payment.IndexOf(lowerBoundStr) != -1) ||
+                                             (o.ArchitectID == null && o.OrderData.Owner.IndexOf(lowerBoundStr) != -1)))
+                                    .Take(500)
+                                    .ToList()
+                                        .ForEach(oo => { filteredOrders.Add(oo); });
                         }
                         else 
                         {
                             ModelContainer.Orders.OrderBy(o => o.ID)
-                                .Where(o => (lowerBoundInt == o.ID) || (o.AlternateID == (string)lowerBound))
+                                .Where(o => ((o.ArchitectID != null && o.Architect.ClientName == lowerBoundStr) || 
+                                             (o.CustomerID != null && o.Customer.ClientName == lowerBoundStr) ||
+                                             (o.CustomerID == null && o.OrderData.Payment == lowerBoundStr) ||
+                                             (o.ArchitectID == null && o.OrderData.Owner == lowerBoundStr)))
                                     .ToList()
                                         .ForEach(oo => { filteredOrders.Add(oo); });
                         }
-                    } 
-                    else if ((bool)upperBound)
-                    {
-                        ModelContainer.Orders.OrderBy(o => o.ID)
-                            .Where(o => ((o.ArchitectID != null && o.Architect.ClientName.IndexOf(lowerBoundStr) != -1) || 
-                                         (o.CustomerID != null && o.Customer.ClientName.IndexOf(lowerBoundStr) != -1) ||
-                                         (o.CustomerID == null && o.OrderData.Payment.IndexOf(lowerBoundStr) != -1) ||
-                                         (o.ArchitectID == null && o.OrderData.Owner.IndexOf(lowerBoundStr) != -1)))
-                                .Take(500)
-                                .ToList()
-                                    .ForEach(oo => { filteredOrders.Add(oo); });
-                    }
-                    else 
-                    {
-                        ModelContainer.Orders.OrderBy(o => o.ID)
-                            .Where(o => ((o.ArchitectID != null && o.Architect.ClientName == lowerBoundStr) || 
-                                         (o.CustomerID != null && o.Customer.ClientName == lowerBoundStr) ||
-                                         (o.CustomerID == null && o.OrderData.Payment == lowerBoundStr) ||
-                                         (o.ArchitectID == null && o.OrderData.Owner == lowerBoundStr)))
-                                .ToList()
-                                    .ForEach(oo => { filteredOrders.Add(oo); });
-                    }
-                    FilteredOrders = filteredOrders;
-                    orders = GetObservableCollection<Order>(filteredOrders);
-                    if (orders != null)
-                    {
-                        orders.ToList().ForEach(oo => { ObservableCollection<CallDelivery> cds = GetObservableCollection<CallDelivery>(oo.CallDeliveries); if (cds != null) {cds.Clear();} });
-                        orders.Clear();
-                        filteredOrders.ForEach(o => 
-                                {
-                                    orders.Add(o); 
-                                    foreach (CallDelivery cd in ModelContainer.CallDeliveries.Where(cd => cd.OrderID == o.ID))
+                        FilteredOrders = filteredOrders;
+                        orders = GetObservableCollection<Order>(filteredOrders);
+                        if (orders != null)
+                        {
+                            orders.ToList().ForEach(oo => { ObservableCollection<CallDelivery> cds = GetObservableCollection<CallDelivery>(oo.CallDeliveries); if (cds != null) {cds.Clear();} });
+                            orders.Clear();
+                            filteredOrders.ForEach(o => 
                                     {
-                                        try
+                                        orders.Add(o); 
+                                        foreach (CallDelivery cd in ModelContainer.CallDeliveries.Where(cd => cd.OrderID == o.ID))
                                         {
-                                            ModelContainer.Attach(cd);
-                                            if (!o.CallDeliveries.Contains(cd))
+                                            try
                                             {
-                                                o.CallDeliveries.Add(cd);
+                                                ModelContainer.Attach(cd);
+                                                if (!o.CallDeliveries.Contains(cd))
+                                                {
+                                                    o.CallDeliveries.Add(cd);
+                                                }
+                                            } 
+                                            catch 
+                                            { 
                                             }
-                                        } 
-                                        catch 
-                                        { 
                                         }
-                                    }
-                                    ModelContainer.Refresh(RefreshMode.StoreWins, o.CallDeliveries); 
-                                });
+                                        ModelContainer.Refresh(RefreshMode.StoreWins, o.CallDeliveries); 
+                                    });
+                        }
                     }
+                    return filteredOrders as IEnumerable<T>;
                 }
-                ModelContainerHelper.Locked = false;
-                return filteredOrders as IEnumerable<T>;
+                finally
+                {
+                    ModelContainerHelper.Locked = false;
+                }
             }
             return null;
         }

@@ -47,12 +47,12 @@ namespace DeliveryMaster
                 if (!String.IsNullOrEmpty(Properties.Settings.Default.Range))
                 {
                     // Если в конфигурации задано значение диапазонов ID клиентов, то инициализируем эти переменные.
-                    // Теперь выборка будет производится только из тех клиентов, ID которых соответствует неизвестному нам, но указанному в конфиге для данной подразделении, диапазону
+                    // Теперь клиенты, номера которых входят в указанный в конфиге для данного подразделения диапазон, в выборку не попадают
                     String[] range = Properties.Settings.Default.Range.Split(new char[]{'-'}, StringSplitOptions.RemoveEmptyEntries);
                     startID = Convert.ToInt32(range[0].Trim());
                     endID = Convert.ToInt32(range[range.Length - 1].Trim());
                 }
-                Client c = modelContainer.Clients.Where(c1 => c1.ClientName == clientName && !(c1.ClientNum >= startID && c1.ClientNum <= endID && c1.IsVisible == true)).FirstOrDefault();
+                Client c = modelContainer.Clients.Where(c1 => c1.ClientName == clientName && !(c1.ClientNum >= startID && c1.ClientNum <= endID) && c1.IsVisible == true).FirstOrDefault();
                 return c;
             }
             return modelContainer.Clients.Where(c => c.ClientName == clientName && c.IsVisible == true).FirstOrDefault();
@@ -155,6 +155,7 @@ namespace DeliveryMaster
                                     throw new Exception("Unable to perform MySQL connection");
                                 }
 
+                                SetIsLoadingGlobal(modelContainer, false);
                                 ModelContainerHelper.Locked = false;
 
                                 return;
@@ -403,14 +404,13 @@ namespace DeliveryMaster
 
                                                     try
                                                     {
+                                                        modelContainer.Refresh(System.Data.Objects.RefreshMode.StoreWins, newCallDelivery);
                                                         modelContainer.CallDeliveries.Detach(newCallDelivery);
                                                         // Ниже идет асинхронная операция для корректного сохранения Доставки в базе данных.
                                                         System.Windows.Application.Current.Dispatcher.BeginInvoke(new Action(() =>
                                                         {
                                                             ModelContainerHelper.Instance.ModelContainer.CallDeliveries.Attach(newCallDelivery);
                                                         }));
-
-                                                        modelContainer.Refresh(System.Data.Objects.RefreshMode.StoreWins, newCallDelivery);
                                                     }
                                                     catch { }
 

@@ -118,20 +118,22 @@ namespace DeliveryMaster
                     {
                         try
                         {
-                            MySqlConnection con = new MySqlConnection(Settings.Default.OMConnectionStringProper);
-                            con.Open();
-                            MySqlCommand cmUpdate = new
-                                MySqlCommand("UPDATE TblTracking SET WayBillID = NULL, Included=NULL, Delivered=NULL WHERE WayBillID=@wbid AND DeliveryID=@did",
-                                con);
-                            cmUpdate.Parameters.AddWithValue("@wbid", (srcEntry as WayBill).UniqueID);
-                            cmUpdate.Parameters.AddWithValue("@did", (dstEntry as CallDelivery).UniqueID);
-                            cmUpdate.ExecuteNonQuery();
-                            if ((srcEntry as WayBill).CallDeliveries.Count <= 1)
+                            using (MySqlConnection con = new MySqlConnection(Settings.Default.OMConnectionStringProper))
                             {
-                                MySqlCommand cmDelete =
-                                    new MySqlCommand("DELETE FROM TblWayBills WHERE WayBillID=@wbid", con);
-                                cmDelete.Parameters.AddWithValue("@wbid", (srcEntry as WayBill).UniqueID);
-                                cmDelete.ExecuteNonQuery();
+                                con.Open();
+                                MySqlCommand cmUpdate = new
+                                    MySqlCommand("UPDATE TblTracking SET WayBillID = NULL, Included=NULL, Delivered=NULL WHERE WayBillID=@wbid AND DeliveryID=@did",
+                                    con);
+                                cmUpdate.Parameters.AddWithValue("@wbid", (srcEntry as WayBill).UniqueID);
+                                cmUpdate.Parameters.AddWithValue("@did", (dstEntry as CallDelivery).UniqueID);
+                                cmUpdate.ExecuteNonQuery();
+                                if ((srcEntry as WayBill).CallDeliveries.Count <= 1)
+                                {
+                                    MySqlCommand cmDelete =
+                                        new MySqlCommand("DELETE FROM TblWayBills WHERE WayBillID=@wbid", con);
+                                    cmDelete.Parameters.AddWithValue("@wbid", (srcEntry as WayBill).UniqueID);
+                                    cmDelete.ExecuteNonQuery();
+                                }
                             }
                         }
                         catch (Exception tex)

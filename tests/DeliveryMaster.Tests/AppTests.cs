@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Configuration;
 using System.Data.EntityClient;
 using System.IO;
+using System.Runtime.Serialization.Formatters.Binary;
 using System.Text;
 using DeliveryMaster.Controls;
 using DeliveryMaster.DataModel;
@@ -43,6 +44,14 @@ namespace DeliveryMaster.Tests
             Hashtable second = (Hashtable)deliveries[1];
             Assert.Equal("\u05D3\u05E0\u05D4", second["cname2"]);
             Assert.Equal("Jaffa 5", second["t2"]);
+        }
+
+        [Fact]
+        public void PhpSerializerWritesIntegerValues()
+        {
+            Hashtable quantities = new Hashtable { { "qty1", 2 } };
+
+            Assert.Equal("a:1:{s:4:\"qty1\";i:2;}", new PhpSerializer().Serialize(quantities, false));
         }
 
         [Fact]
@@ -124,6 +133,8 @@ namespace DeliveryMaster.Tests
                 var values = new SettingsPropertyValueCollection();
                 values.Add(new SettingsPropertyValue(properties["SelectedBranch"]) { PropertyValue = 7 });
                 values.Add(new SettingsPropertyValue(properties["BranchList"]) { PropertyValue = new List<Branch> { new Branch { ID = 7, Name = "North" } } });
+                // A setting of an earlier version, no longer declared.
+                values.Add(new SettingsPropertyValue(new SettingsProperty("OldSetting") { PropertyType = typeof(string) }) { PropertyValue = "old" });
                 var context = new SettingsContext();
                 context["GroupName"] = "DeliveryMaster.Properties.Settings";
 
@@ -132,6 +143,15 @@ namespace DeliveryMaster.Tests
 
                 Assert.Equal(7, loaded["SelectedBranch"].PropertyValue);
                 Assert.Equal("North", ((List<Branch>)loaded["BranchList"].PropertyValue)[0].Name);
+                Assert.Null(loaded["OldSetting"]);
+
+                // A file holding a type that no setting has is not read.
+                var foreign = new Hashtable { { "SelectedBranch", new Version(7, 0) } };
+                using (FileStream file = File.Create(Path.Combine(folder, "DeliveryMaster", "settings.bin")))
+                {
+                    new BinaryFormatter().Serialize(file, foreign);
+                }
+                Assert.Equal(1, new LocalStorageFileSettingsProvider().GetPropertyValues(context, properties)["SelectedBranch"].PropertyValue);
             }
             finally
             {

@@ -3,13 +3,36 @@ using System.Deployment.Application;
 using System;
 using System.IO;
 using System.Collections;
+using System.Collections.Generic;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
+using DeliveryMaster.Controls;
 
 namespace DeliveryMaster.Properties
 {
     class LocalStorageFileSettingsProvider : LocalFileSettingsProvider
     {
         private string storageFolder, storageFolder2;
+
+        /// <summary>
+        /// Lets a settings file hold the types of the settings alone, so that a file put into the
+        /// shared folder by someone else makes no other object.
+        /// </summary>
+        private class SettingsBinder : SerializationBinder
+        {
+            private static readonly Type[] settingTypes = { typeof(Hashtable), typeof(string), typeof(bool), typeof(int), typeof(TimeSpan),
+                typeof(WindowPersistence), typeof(List<Branch>), typeof(Branch), typeof(Branch[]) };
+
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                Type type = Type.GetType(typeName + ", " + assemblyName);
+                if (Array.IndexOf(settingTypes, type) < 0)
+                {
+                    throw new SerializationException("A settings file holds no " + typeName);
+                }
+                return type;
+            }
+        }
 
         private Hashtable GetSettings()
         {
@@ -20,23 +43,25 @@ namespace DeliveryMaster.Properties
         {
             try
             {
-                FileStream fileStream = new FileStream((local ? storageFolder2 : storageFolder) + @"\settings.bin", FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
-                if (fileStream != null && fileStream.CanRead)
+                using (FileStream fileStream = new FileStream((local ? storageFolder2 : storageFolder) + @"\settings.bin", FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                 {
-                    byte[] buffer = new byte[fileStream.Length];
-                    fileStream.Read(buffer, 0, buffer.Length);
-                    using (MemoryStream ms = new MemoryStream(buffer))
+                    if (fileStream != null && fileStream.CanRead)
                     {
-                        BinaryFormatter formatter = new BinaryFormatter();
-                        Hashtable settings = formatter.Deserialize(ms) as Hashtable;
-                        ms.Close();
-                        fileStream.Close();
-                        return settings;
+                        byte[] buffer = new byte[fileStream.Length];
+                        fileStream.Read(buffer, 0, buffer.Length);
+                        using (MemoryStream ms = new MemoryStream(buffer))
+                        {
+                            BinaryFormatter formatter = new BinaryFormatter() { Binder = new SettingsBinder() };
+                            Hashtable settings = formatter.Deserialize(ms) as Hashtable;
+                            ms.Close();
+                            fileStream.Close();
+                            return settings;
+                        }
                     }
-                }
-                else if (local)
-                {
-                    return GetSettings(false);
+                    else if (local)
+                    {
+                        return GetSettings(false);
+                    }
                 }
             }
             catch
@@ -53,19 +78,21 @@ namespace DeliveryMaster.Properties
         {
             try
             {
-                FileStream fileStream = new FileStream(storageFolder2 + @"\settings.bin", FileMode.Create, FileAccess.Write, FileShare.Read);
-                if (fileStream != null && fileStream.CanWrite)
+                using (FileStream fileStream = new FileStream(storageFolder2 + @"\settings.bin", FileMode.Create, FileAccess.Write, FileShare.Read))
                 {
-                    using (MemoryStream ms = new MemoryStream())
+                    if (fileStream != null && fileStream.CanWrite)
                     {
-                        BinaryFormatter formatter = new BinaryFormatter();
-                        formatter.Serialize(ms, settings);
-                        byte[] buffer = new byte[ms.Length];
-                        ms.Position = 0;
-                        ms.Read(buffer, 0, (int)ms.Length);
-                        fileStream.Write(buffer, 0, buffer.Length);
-                        fileStream.Close();
-                        return true;
+                        using (MemoryStream ms = new MemoryStream())
+                        {
+                            BinaryFormatter formatter = new BinaryFormatter();
+                            formatter.Serialize(ms, settings);
+                            byte[] buffer = new byte[ms.Length];
+                            ms.Position = 0;
+                            ms.Read(buffer, 0, (int)ms.Length);
+                            fileStream.Write(buffer, 0, buffer.Length);
+                            fileStream.Close();
+                            return true;
+                        }
                     }
                 }
             }
@@ -128,7 +155,8 @@ namespace DeliveryMaster.Properties
             {
                 if (pvc[de.Key.ToString()] == null)
                 {
-                    pvc.Add(new SettingsPropertyValue(properties[de.Key.ToString()]));
+                    // A stored value of a setting that is no longer declared is left out.
+                    continue;
                 }
                 pvc[de.Key.ToString()].PropertyValue = de.Value;
             }

@@ -105,6 +105,7 @@ public class PhpSerializer
     public Hashtable Unserialize(string serializedData, bool base64Encoded, Encoding innerEncoding)
     {
         this.base64Encoded = base64Encoded;
+        this.storage = new Hashtable();
         int currPos = 0;
         if (serializedData.Length > 0 && serializedData[currPos] == 'a')
         {
@@ -150,16 +151,24 @@ public class PhpSerializer
             }
             else if (de.Key.GetType() == typeof(string))
             {
-                content += "s:" + de.Key.ToString().Length + ":\"" + de.Key.ToString() + "\";";
+                content += "s:" + enc.GetByteCount(de.Key.ToString()) + ":\"" + de.Key.ToString() + "\";";
             }
-            if (de.Value.GetType() == typeof(Hashtable))
+            if (de.Value == null)
+            {
+                content += "N;";
+            }
+            else if (de.Value.GetType() == typeof(Hashtable))
             {
                 ParseHashtable(de.Value as Hashtable, ref content, encodeStringValues, enc);
             }
             else if(de.Value.GetType() == typeof(string))
             {
                 string s = (!encodeStringValues ? de.Value.ToString() : Convert.ToBase64String(enc.GetBytes(de.Value.ToString().ToCharArray())));
-                content += "s:" + s.Length + ":\"" + s + "\";";
+                content += "s:" + enc.GetByteCount(s) + ":\"" + s + "\";";
+            }
+            else if (de.Value.GetType() == typeof(int))
+            {
+                content += "i:" + de.Value + ";";
             }
         }
         content += "}";
