@@ -199,7 +199,6 @@ namespace DeliveryMaster
                             string txt = cond.UserCommentsFilter;
                             ModelContainer.Orders.OrderBy(o => o.ID).Where(o => o.Sent >= lowerDate && o.Sent <= upperDate && (o.CustomerID != null && o.Customer.Comments.IndexOf(txt) != -1 || o.AlternateID != "") && ((allBranches == true || ((allBranches == false && o.BranchID == 0) || o.BranchID == branchID || o.ShowAlways == true || (o.IsResent == true && o.CallDeliveries.Count() > 0 && o.CallDeliveries.Where(cd => cd.ToBranch == 0).Count() > 0)))))
                                 .ToList().ForEach(oo => { ordersForScanning.Add(oo); });
-                            ModelContainerHelper.Locked = false;
                             return ordersForScanning as IEnumerable<T>;
                         } 
                         ModelContainer.Orders.OrderBy(o => o.ID)

@@ -109,7 +109,7 @@ namespace DeliveryMaster.Tools
             encoder.Frames.Add(BitmapFrame.Create(rtb));
             encoder.QualityLevel = 100;
 
-            var codeFilePath = Path.GetTempPath() + string.Join("_", input.Split(Path.GetInvalidFileNameChars())) + ".jpg";
+            var codeFilePath = BarcodeHelper.TempFilePath(input, ".jpg");
             
             using (Stream s = File.Create(codeFilePath))
             {

@@ -1,10 +1,20 @@
 using System;
+using System.IO;
 using System.Linq;
 
 namespace DeliveryMaster.Tools
 {
     internal class BarcodeHelper
     {
+        /// <summary>
+        /// The path of an image file in the temporary folder, named by the given text with the
+        /// characters that can't stand in a file name replaced.
+        /// </summary>
+        public static string TempFilePath(string name, string extension)
+        {
+            return Path.GetTempPath() + string.Join("_", name.Split(Path.GetInvalidFileNameChars())) + extension;
+        }
+
         /// <summary>
         /// Returns the entry string after code-128 conversion.
         /// </summary>

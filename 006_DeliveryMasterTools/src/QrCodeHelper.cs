@@ -20,7 +20,7 @@ namespace DeliveryMaster.Tools
 
             var render = new GraphicsRenderer(sizeCalculation, Brushes.Black, Brushes.White);
 
-            var qrFilePath = Path.GetTempPath() + string.Join("_", input.Split(Path.GetInvalidFileNameChars())) + ".png";
+            var qrFilePath = BarcodeHelper.TempFilePath(input, ".png");
 
             using (var stream = new FileStream(qrFilePath, FileMode.Create))
             {

@@ -11,7 +11,7 @@ namespace DeliveryMaster.Tests
     public class VersionerTests
     {
         /// <summary>An update server on 127.0.0.1 that answers version.txt with the served version and any other path with a few bytes.</summary>
-        private static HttpListener Serve(int port, Func<string> served)
+        private static HttpListener Serve(int port, string served)
         {
             var listener = new HttpListener();
             listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
@@ -23,7 +23,7 @@ namespace DeliveryMaster.Tests
                     try
                     {
                         HttpListenerContext context = listener.GetContext();
-                        byte[] body = Encoding.UTF8.GetBytes(context.Request.Url.AbsolutePath == "/updates/version.txt" ? served() + "\r\n" : "PK");
+                        byte[] body = Encoding.UTF8.GetBytes(context.Request.Url.AbsolutePath == "/updates/version.txt" ? served + "\r\n" : "PK");
                         context.Response.OutputStream.Write(body, 0, body.Length);
                         context.Response.Close();
                     }
@@ -48,7 +48,7 @@ namespace DeliveryMaster.Tests
         public void CheckNewVersionComparesTheServedVersionWithTheLocalOne()
         {
             int port = RemoteTests.FreePort();
-            HttpListener listener = Serve(port, () => "3.1");
+            HttpListener listener = Serve(port, "3.1");
 
             // LoadChecker reads version.txt beside its own assembly.
             string local = Path.Combine(Path.GetDirectoryName(typeof(LoadChecker).Assembly.Location), "version.txt");
@@ -74,7 +74,7 @@ namespace DeliveryMaster.Tests
         {
             int port = RemoteTests.FreePort();
             string application = "versioner-" + Guid.NewGuid().ToString("N");
-            HttpListener listener = Serve(port, () => "../" + application);
+            HttpListener listener = Serve(port, "../" + application);
             string folder = Path.Combine(Path.GetTempPath(), application);
             SynchronizationContext context = SynchronizationContext.Current;
             SynchronizationContext.SetSynchronizationContext(new HeldContext());
