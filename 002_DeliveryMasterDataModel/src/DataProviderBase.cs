@@ -412,17 +412,17 @@ namespace DeliveryMaster.DataModel
 
                         result = orders.Skip((int)lowerBound).Take((int)upperBound).ToList<Order>();
                     }
-                    else if (additionalFilter is OrderFilterConditions2)
+                    else if (additionalFilter is OrderFilterConditions)
                     {
                         int lowerBoundInt;
 
                         // Text search: trimmed text that parses as an integer is treated as an order
                         // number, anything else as a name.
-                        string lbnd = ((OrderFilterConditions2)additionalFilter).SearchText.Trim();
+                        string lbnd = ((OrderFilterConditions)additionalFilter).SearchText.Trim();
 
                         if (int.TryParse(lbnd, out lowerBoundInt))
                         {
-                            if (((OrderFilterConditions2)additionalFilter).InnerSearch)
+                            if (((OrderFilterConditions)additionalFilter).InnerSearch)
                             {
                                 // Inner numeric search matches the digits anywhere in the ID rendered
                                 // as text or in AlternateID, so "12" also finds order 312.
@@ -451,7 +451,7 @@ namespace DeliveryMaster.DataModel
                         {
                             string lowerBoundStr = lbnd;
 
-                            if (((OrderFilterConditions2)additionalFilter).InnerSearch)
+                            if (((OrderFilterConditions)additionalFilter).InnerSearch)
                             {
                                 // Name search looks at the architect and customer client names,
                                 // falling back to the Owner and Payment fields of OrderData when no

@@ -3,9 +3,9 @@ namespace DeliveryMaster.DataModel
     #region UI filters
 
     /// <summary>
-    /// OrderFilterConditions2.
+    /// OrderFilterConditions.
     /// </summary>
-    public class OrderFilterConditions2 : CommonFilterConditionsBase
+    public class OrderFilterConditions : CommonFilterConditionsBase
     {
         /// <summary>Gets or sets SearchText.</summary>
         public string SearchText { get; set; }
