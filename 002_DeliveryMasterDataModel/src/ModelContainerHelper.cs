@@ -4,7 +4,7 @@
  * connection if none was set. Its connection is watched, and a broken state triggers a close and
  * a reopen.
  * SafeSaveChanges serializes saves through a flag, waiting about three seconds at most for a
- * running save before saving anyway, and clears Locked afterwards. ILogentryListener and LogEntry
+ * running save before saving anyway, and clears Locked afterwards. ILogEntryListener and LogEntry
  * describe how change information is handed to an application listener.
  */
 using System.Linq;
@@ -39,7 +39,7 @@ namespace DeliveryMaster.DataModel
         /// Optional application LogEntryListener. This listener will receive any log information produced by 
         /// the repository.
         /// </summary>
-        public static ILogentryListener LogEntryListener { get; set; }
+        public static ILogEntryListener LogEntryListener { get; set; }
 
         /// <summary>
         /// Set to true, if no further changes to the repository should be allowed. 
@@ -200,7 +200,7 @@ namespace DeliveryMaster.DataModel
     /// <summary>
     /// Interface for listening to changes occuring to the model container
     /// </summary>
-    public interface ILogentryListener
+    public interface ILogEntryListener
     {
         /// <summary>
         /// Must be called from the model container if a data change has occured.
