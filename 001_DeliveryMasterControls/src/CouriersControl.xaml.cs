@@ -56,8 +56,8 @@ namespace DeliveryMaster.Controls
             ObservableCollection<Courier> cc = new ObservableCollection<Courier>();
             (DataContext as IEnumerable).OfType<Courier>().ToList().ForEach(c => cc.Add(c));
             searchTextBox.ItemsSource = cc;
-            ((DataProviderBase)(object)DataProvider).OnSaveFailed -= CouriersControl_OnSaveFailed;
-            ((DataProviderBase)(object)DataProvider).OnSaveFailed += CouriersControl_OnSaveFailed;
+            ((DataProviderBase)DataProvider).OnSaveFailed -= CouriersControl_OnSaveFailed;
+            ((DataProviderBase)DataProvider).OnSaveFailed += CouriersControl_OnSaveFailed;
         }
 
         void CouriersControl_Loaded(object sender, RoutedEventArgs e)

@@ -16,7 +16,7 @@ namespace DeliveryMaster.Controls
 
         public static void GenerateAssemblyAndModule()
         {
-            if ((Assembly)asmBuilder == null)
+            if (asmBuilder == null)
             {
                 AssemblyName asmName = new AssemblyName();
                 asmName.Name = "DeliveryMaster.Dynamic";
