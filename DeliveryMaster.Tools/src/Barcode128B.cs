@@ -33,7 +33,7 @@ namespace DeliveryMaster.Tools
             var beginText = 5; //space for text under barcode
             var b = 5;
             var h = 5;
-            var pixPosX = startX + 155; ;
+            var pixPosX = startX + 155;
             var pixPosY = beginText + height;
 
             //create width
@@ -48,7 +48,7 @@ namespace DeliveryMaster.Tools
             for (var i = 0; i < inputLength; i++)
             {
                 code = compress ?
-                          code = string.Format("{0:D2}", (int)data[i])
+                          string.Format("{0:D2}", (int)data[i])
                         :  hash.CharCodes.Where(cc => cc.Value == data[i].ToString()).First().Key;
                 print += hash.Encodings[code];
                 check += (i + 1) * int.Parse(code);
